@@ -1,0 +1,18 @@
+using Quasar.GUI;
+using Quasar.Textures;
+using Microsoft.Xna.Framework;
+using RedInvasionLP.Logic.Mode;
+using RedInvasionLP.Logic.Stage;
+
+namespace RedInvasionLP
+{
+    static class GameAwards
+    {
+        public const string Marksman = "marksman";
+    }
+
+    static class GameStats
+    {
+        public const string PlayTime = "play_time";
+    }
+}

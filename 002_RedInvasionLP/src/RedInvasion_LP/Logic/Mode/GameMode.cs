@@ -1,0 +1,8 @@
+namespace RedInvasionLP.Logic.Mode
+{
+    enum GameMode
+    {
+        Campaign,
+        Endless
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace RedInvasionLP.Logic.Stage
+{
+    enum CarePackages
+    {
+        Money,
+        AirStrike,
+        Bombardment,
+        SpyPlane,
+        EMP,
+        Experience,
+        Random,
+        Count
+    }
+}

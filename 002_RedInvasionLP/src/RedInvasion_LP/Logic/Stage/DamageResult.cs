@@ -1,0 +1,9 @@
+namespace RedInvasionLP.Logic.Stage
+{
+    enum DamageResult
+    {
+        Ignored,
+        Hit,
+        Kill
+    }
+}

@@ -1,0 +1,12 @@
+namespace RedInvasionLP.Logic.Stage
+{
+    public enum StageState
+    {
+        Created,
+        Playing,
+        Ending,
+        Finished,
+        Paused,
+        ShowingMessage
+    }
+}
