@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using RedInvasionLP.Logic.Stage.Enemy;
+using static RedInvasionLP.Logic.Stage.Enemy;
 using RedInvasionLP.Logic.Stage;
 using Quasar.Global;
 
@@ -106,7 +106,7 @@ namespace RedInvasionLP.Logic
 		}
 	}
 
-	class CarePackageDefinition
+	partial class CarePackageDefinition
 	{
 		private int time;
 		public int Time

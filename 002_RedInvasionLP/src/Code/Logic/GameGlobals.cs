@@ -1,7 +1,7 @@
 using Microsoft.Xna.Framework;
 using Quasar.Global;
-using RedInvasionLP.Logic.Stage.Enemy;
-using RedInvasionLP.Logic.Stage.Turret;
+using static RedInvasionLP.Logic.Stage.Enemy;
+using static RedInvasionLP.Logic.Stage.Turret;
 namespace RedInvasionLP.Logic
 {
     static class GameGlobals

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Quasar.Global;
 using Quasar.Language;
 using System;
-using RedInvasionLP.Config;
 
 namespace RedInvasionLP.Logic.Stage
 {

@@ -1,5 +1,3 @@
-using Quasar.GUI;
-using Quasar.Textures;
 using Microsoft.Xna.Framework;
 using RedInvasionLP.Logic.Mode;
 using RedInvasionLP.Logic.Stage;

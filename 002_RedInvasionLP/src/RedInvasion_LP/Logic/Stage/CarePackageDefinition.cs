@@ -5,17 +5,13 @@ using RedInvasionLP.Items.Game;
 using RedInvasionLP.Items.Game.Sprites;
 using Quasar.Structures;
 using System.ComponentModel;
+using RedInvasionLP.Logic.Stage;
 
 
-namespace RedInvasionLP.Logic.Stage
+namespace RedInvasionLP.Logic
 {
-    class CarePackageDefinition
+    partial class CarePackageDefinition
     {
-        [Category(PropertyCategories.Data)]
-        public CarePackages CarePackageType { get; set; }
-        [Category(PropertyCategories.Data)]
-        public int Time { get; set; }
-
         [Category(PropertyCategories.Misc), TypeConverter(typeof(ReflectionConverter)), Editor(typeof(CarePackageEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public string Desc
         {

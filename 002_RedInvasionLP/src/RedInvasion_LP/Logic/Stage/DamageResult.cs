@@ -4,6 +4,6 @@ namespace RedInvasionLP.Logic.Stage
     {
         Ignored,
         Hit,
-        Kill
+        Killed
     }
 }

@@ -143,7 +143,7 @@ namespace RedInvasionLP.Logic.Stage
             if (!pathData[next.X, next.Y].IsEmpty)
                 return;
 
-            if (definition.Contents[next.X, next.Y] != MapDefinition.TileContents.None)
+            if (definition.Contents[next.X, next.Y] != MapDefinition.TileContents.Walkable)
                 return;
 
             pathData[next.X, next.Y].SetDirection(direction, distanceToBase);
