@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Quasar.ContentPipeline;
 
 namespace Quasar.Global
@@ -13,10 +14,16 @@ namespace Quasar.Global
         #region Fields
 
         private static EngineContentManager contentManager;
+        private static GraphicsDevice device;
 
         #endregion
 
         #region Properties
+
+        /// <summary>
+        /// The graphics device of the hosting game.
+        /// </summary>
+        public static GraphicsDevice Device { get { return device; } set { device = value; } }
 
         /// <summary>
         /// The loader of the content folder beside the program.

@@ -61,6 +61,16 @@ namespace Quasar.Global
             return xe.ParseVector3Attribute(name);
         }
 
+        public static void SetIntAttribute(this XElement xe, string name, int value)
+        {
+            xe.SetAttributeValue(name, value.ToString(CultureInfo.InvariantCulture));
+        }
+
+        public static void SetLongAttribute(this XElement xe, string name, long value)
+        {
+            xe.SetAttributeValue(name, value.ToString(CultureInfo.InvariantCulture));
+        }
+
         #endregion
 
         #region Parameters

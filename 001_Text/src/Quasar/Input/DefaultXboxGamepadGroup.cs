@@ -42,7 +42,7 @@ namespace Quasar.Input
 
         public override void Update()
         {
-            Update(Gamepad.Instance(playerIndex).State);
+            Update(InputManager.Enabled ? Gamepad.Instance(playerIndex).State : new GamePadState());
         }
 
         /// <summary>

@@ -16,6 +16,11 @@ namespace Quasar.Input
 
         #endregion
 
+        /// <summary>
+        /// While false (the platform's guide covers the game), the input groups read no input.
+        /// </summary>
+        public static bool Enabled = true;
+
         private List<InputGroup> inputGroups = new List<InputGroup>();
 
         public InputGroup CreateXboxGamepadGroup(PlayerIndex playerIndex)

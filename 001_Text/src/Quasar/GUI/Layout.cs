@@ -1,0 +1,12 @@
+namespace Quasar.GUI
+{
+    /// <summary>
+    /// A screen of the menus.
+    /// </summary>
+    public class Layout
+    {
+        public void ShowMessage(string title, string text)
+        {
+        }
+    }
+}

@@ -1,0 +1,81 @@
+// Stand-in for XNA 4.0's Microsoft.Xna.Framework.Storage, which MonoGame lacks. A real replacement: the one local
+// device is the user's data folder ($XDG_DATA_HOME or ~/.local/share)/RedInvasionLP, or the folder that the
+// environment variable REDINVASION_SAVE_DIR names; a container is a folder in it.
+using System;
+using System.IO;
+using System.Threading;
+using Microsoft.Xna.Framework;
+
+namespace Microsoft.Xna.Framework.Storage
+{
+    public sealed class StorageDevice
+    {
+        public bool IsConnected { get { return true; } }
+
+        /// <summary>
+        /// The folder of the device.
+        /// </summary>
+        internal static string RootFolder
+        {
+            get
+            {
+                string root = Environment.GetEnvironmentVariable("REDINVASION_SAVE_DIR");
+                if (!string.IsNullOrEmpty(root))
+                    return root;
+
+                string data = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+                if (string.IsNullOrEmpty(data))
+                    data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share");
+                return Path.Combine(data, "RedInvasionLP");
+            }
+        }
+
+        /// <summary>
+        /// Shows the device selector, which picks the one local device at once.
+        /// </summary>
+        public static IAsyncResult BeginShowSelector(PlayerIndex player, AsyncCallback callback, object state)
+        {
+            return Completed(new StorageDevice(), callback, state);
+        }
+
+        public static StorageDevice EndShowSelector(IAsyncResult result)
+        {
+            return (StorageDevice)((CompletedResult)result).Value;
+        }
+
+        public IAsyncResult BeginOpenContainer(string displayName, AsyncCallback callback, object state)
+        {
+            return Completed(new StorageContainer(Path.Combine(RootFolder, displayName)), callback, state);
+        }
+
+        public StorageContainer EndOpenContainer(IAsyncResult result)
+        {
+            return (StorageContainer)((CompletedResult)result).Value;
+        }
+
+        static IAsyncResult Completed(object value, AsyncCallback callback, object state)
+        {
+            CompletedResult result = new CompletedResult(value, state);
+            if (callback != null)
+                callback(result);
+            return result;
+        }
+
+        sealed class CompletedResult : IAsyncResult
+        {
+            readonly object state;
+            public readonly object Value;
+
+            public CompletedResult(object value, object state)
+            {
+                Value = value;
+                this.state = state;
+            }
+
+            public object AsyncState { get { return state; } }
+            public WaitHandle AsyncWaitHandle { get { return new ManualResetEvent(true); } }
+            public bool CompletedSynchronously { get { return true; } }
+            public bool IsCompleted { get { return true; } }
+        }
+    }
+}
