@@ -1,7 +1,5 @@
 using Quasar.Global;
-using Quasar.GameUtils.Device;
 using Quasar.GUI;
-using Quasar.Globalization;
 using Quasar.GameUtils.XBLIG.Game;
 
 namespace RedInvasionLP

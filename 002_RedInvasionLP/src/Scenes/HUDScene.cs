@@ -5,8 +5,6 @@ using RedInvasionLP.Items.Game;
 using RedInvasionLP.Items.Game.HUD;
 using RedInvasionLP.Logic.Stage;
 using RedInvasionLP.Logic;
-using Quasar.Graphs;
-using Quasar.Graphs.Shapes;
 using Microsoft.Xna.Framework;
 using Quasar.Audios;
 using Microsoft.Xna.Framework.Audio;

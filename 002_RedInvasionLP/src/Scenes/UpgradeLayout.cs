@@ -1,13 +1,11 @@
 using System;
 using Quasar;
 using Quasar.GUI;
-using Quasar.Template;
 using Quasar.GUI.Controls;
 using RedInvasionLP.Template;
 using RedInvasionLP.Template.Controls;
 using Quasar.Elements;
 using Quasar.Scenes;
-using Quasar.GUI.Actions;
 using Quasar.Global;
 using Quasar.Textures;
 using RedInvasionLP.Logic.Stage;

@@ -3,23 +3,15 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Quasar.GameUtils.Game;
 using Quasar.GUI;
-using Quasar.GUI.Factories;
-using Quasar.GUI.Factories.Game;
-using Quasar.GUI.Factories.Menu;
-using Quasar.GUI.Sections;
-using Quasar.Policies;
 using Quasar.Render.Passes;
 using Quasar.Render;
-using Quasar.Sections;
 using Quasar;
 using Quasar.GameUtils.Player;
+using Global = Quasar.Global;
 using Quasar.GameUtils.Sections;
 using RedInvasionLP.Config;
-using RedInvasionLP.GUI.Factories.Menu;
-using RedInvasionLP.Items.Common;
 using RedInvasionLP.Sections;
 using RedInvasionLP.Template;
-using RedInvasionLP.Globalization;
 using Quasar.GameUtils.Logic.Mode;
 using RedInvasionLP.Logic.Mode;
 
@@ -51,10 +43,10 @@ namespace RedInvasionLP
             base.LoadSection(section, initSection);
             switch (section.Id)
             {
-                case (int)Sections.Intro:
+                case ExtendedGameState.Intro:
                 case 3:
                 case 6:
-                case (int)Sections.Game:
+                case ExtendedGameState.Playing:
                     break;
                 default:
                     ((BaseGame)Global.Engine.Game).AddExtraSection(BGSection.Instance);
@@ -64,7 +56,7 @@ namespace RedInvasionLP
 
         protected override bool IsSignInSafe(PlayerIndex playerIndex, int state)
         {
-            if (state != (int)Sections.Game && state != (int)Sections.Loading)
+            if (state != ExtendedGameState.Playing && state != ExtendedGameState.Loading)
                 return true;
             var gameSetup = GameManager.CurrentSetup;
             return gameSetup != null && !gameSetup.PlayerIndices.Contains(playerIndex);
@@ -74,9 +66,9 @@ namespace RedInvasionLP
         {
             switch (state)
             {
-                case (int)Sections.Intro:
-                case (int)Sections.Game:
-                case (int)Sections.Loading:
+                case ExtendedGameState.Intro:
+                case ExtendedGameState.Playing:
+                case ExtendedGameState.Loading:
                     return false;
             }
             return true;
@@ -86,13 +78,13 @@ namespace RedInvasionLP
         {
             switch (sectionId)
             {
-                case (int)Sections.Menu:
+                case ExtendedGameState.Main:
                     return new MainMenuSection();
-                case (int)Sections.Loading:
+                case ExtendedGameState.Loading:
                     return new LoadingSection();
-                case (int)Sections.Settings:
+                case ExtendedGameState.Settings:
                     return new SettingsSection();
-                case (int)Sections.Extras:
+                case ExtendedGameState.Extras:
                     return new ExtrasSection();
                 default:
                     return base.GetSection(sectionId);

@@ -48,9 +48,27 @@ namespace Quasar.Global
             return weightedValues[0].Value;
         }
 
+        public static float NextFloat(this Random random)
+        {
+            return (float)random.NextDouble();
+        }
+
+        public static float NextFloat(this Random random, float max)
+        {
+            return (float)random.NextDouble() * max;
+        }
+
+        public static float NextFloat(this Random random, float min, float max)
+        {
+            return min + (float)random.NextDouble() * (max - min);
+        }
+
         #endregion
 
         #region Scalars
+
+        public const float Pi = MathHelper.Pi;
+        public const float PiOver2 = MathHelper.PiOver2;
 
         public static bool Between(int min, int max, int value)
         {
@@ -58,6 +76,11 @@ namespace Quasar.Global
         }
 
         public static float Clamp(float min, float max, float value)
+        {
+            return Math.Min(max, Math.Max(min, value));
+        }
+
+        public static int Clamp(int min, int max, int value)
         {
             return Math.Min(max, Math.Max(min, value));
         }
@@ -75,9 +98,72 @@ namespace Quasar.Global
             return value * factor + target * (1 - factor);
         }
 
+        /// <summary>
+        /// Moves the value the given part of the way to the target.
+        /// </summary>
+        public static float Interpolate(this float value, float target, float amount)
+        {
+            return MathHelper.Lerp(value, target, amount);
+        }
+
+        /// <summary>
+        /// Moves the value towards the target by at most the step.
+        /// </summary>
+        public static float Approximate(float value, float target, float step)
+        {
+            return value < target ? Math.Min(value + step, target) : Math.Max(value - step, target);
+        }
+
         public static float InterpolateClamp(float from, float to, float amount)
         {
             return MathHelper.Lerp(from, to, Clamp(0, 1, amount));
+        }
+
+        #endregion
+
+        #region Angles and colours
+
+        /// <summary>
+        /// The angle of the vector from the X axis, in radians.
+        /// </summary>
+        public static float VectorAngle(Vector2 vector)
+        {
+            return (float)Math.Atan2(vector.Y, vector.X);
+        }
+
+        public static float VectorAngle(ref Vector2 vector)
+        {
+            return VectorAngle(vector);
+        }
+
+        /// <summary>
+        /// The angle brought into [0, 2π).
+        /// </summary>
+        public static float WrapAngle(float angle)
+        {
+            angle %= MathHelper.TwoPi;
+            return angle < 0 ? angle + MathHelper.TwoPi : angle;
+        }
+
+        /// <summary>
+        /// Turns the angle towards the target the short way round, keeping the given part of the difference.
+        /// </summary>
+        public static float AngleDamping(float angle, float target, float factor)
+        {
+            return target + MathHelper.WrapAngle(angle - target) * factor;
+        }
+
+        /// <summary>
+        /// The angle the given part of the way from one angle to the other, the short way round.
+        /// </summary>
+        public static float AngleInterpolate(float from, float to, float amount)
+        {
+            return from + MathHelper.WrapAngle(to - from) * amount;
+        }
+
+        public static Vector3 RGBToVector(int r, int g, int b)
+        {
+            return new Vector3(r, g, b) / 255f;
         }
 
         #endregion
@@ -94,6 +180,21 @@ namespace Quasar.Global
         public static bool ZeroLength(Vector2 vector)
         {
             return vector.LengthSquared() < 1e-12f;
+        }
+
+        public static bool ZeroLength(Vector3 vector)
+        {
+            return vector.LengthSquared() < 1e-12f;
+        }
+
+        public static Vector2 ToVector2(this Vector3 vector)
+        {
+            return new Vector2(vector.X, vector.Y);
+        }
+
+        public static Vector2 ToVector2(this Vector4 vector)
+        {
+            return new Vector2(vector.X, vector.Y);
         }
 
         #endregion

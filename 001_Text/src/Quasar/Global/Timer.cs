@@ -56,6 +56,14 @@ namespace Quasar.Global
             return TotalTime - time;
         }
 
+        /// <summary>
+        /// The seconds since the given time in seconds.
+        /// </summary>
+        public float TimeSince(float seconds)
+        {
+            return TotalTimeSeconds - seconds;
+        }
+
         public void Reset()
         {
             totalSeconds = 0;

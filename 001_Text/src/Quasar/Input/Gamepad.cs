@@ -1,3 +1,4 @@
+using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Quasar.Global;
@@ -5,7 +6,8 @@ using Quasar.Global;
 namespace Quasar.Input
 {
     /// <summary>
-    /// The controller of one player: its state and its rumble.
+    /// The controller of one player: its state this frame and the last, the direction it points the menus to,
+    /// and its rumble. When no controller is connected at the first index, the keyboard stands in for it.
     /// </summary>
     public class Gamepad
     {
@@ -65,11 +67,35 @@ namespace Quasar.Input
 
         private PlayerIndex playerIndex;
         private GamePadState state;
+        private GamePadState previousState;
+        private bool keyboard;
+        private Vector2 menuDirection;
+        private bool menuDirectionChanged;
         private long vibrationEndTime = -1;
 
         #endregion
 
+        #region Properties
+
         public GamePadState State { get { return state; } }
+
+        /// <summary>
+        /// Whether a controller (or the keyboard standing in for it) is there.
+        /// </summary>
+        public bool Connected { get { return state.IsConnected || keyboard; } }
+
+        /// <summary>
+        /// The direction the stick or pad points the menus to: one of the four, or none.
+        /// </summary>
+        public Vector2 MenuDirection { get { return menuDirection; } }
+
+        public bool MenuDirectionChanged { get { return menuDirectionChanged; } }
+
+        public long MenuDirectionTime { get; private set; }
+
+        public long MenuDirectionRepeat { get; set; }
+
+        #endregion
 
         private Gamepad(PlayerIndex playerIndex)
         {
@@ -77,11 +103,24 @@ namespace Quasar.Input
         }
 
         /// <summary>
-        /// Reads the controller, and stops a rumble that has run its time.
+        /// Reads the controller, or the keyboard when the controller is not connected and the keyboard is given;
+        /// stops a rumble that has run its time.
         /// </summary>
-        public void Update()
+        public void Update(KeyboardState keyboardState)
         {
-            state = GamePad.GetState(playerIndex, GamePadDeadZone.None);
+            previousState = state;
+            GamePadState padState = GamePad.GetState(playerIndex, GamePadDeadZone.IndependentAxes);
+            keyboard = !padState.IsConnected && playerIndex == PlayerIndex.One;
+            state = keyboard ? KeyboardGamePad.GetState(keyboardState) : padState;
+
+            Vector2 direction = Direction(state);
+            menuDirectionChanged = direction != menuDirection;
+            if (menuDirectionChanged)
+            {
+                menuDirection = direction;
+                MenuDirectionTime = MenuDirectionRepeat = Timer.DefaultTimer.TotalTime;
+            }
+
             if (vibrationEndTime >= 0 && Timer.DefaultTimer.TotalTime >= vibrationEndTime)
             {
                 vibrationEndTime = -1;
@@ -89,12 +128,29 @@ namespace Quasar.Input
             }
         }
 
+        private static Vector2 Direction(GamePadState state)
+        {
+            Vector2 stick = state.ThumbSticks.Left;
+            if (state.DPad.Left == ButtonState.Pressed) stick.X = -1;
+            if (state.DPad.Right == ButtonState.Pressed) stick.X = 1;
+            if (state.DPad.Up == ButtonState.Pressed) stick.Y = 1;
+            if (state.DPad.Down == ButtonState.Pressed) stick.Y = -1;
+            if (stick.Length() < 0.5f)
+                return Vector2.Zero;
+            return Math.Abs(stick.X) > Math.Abs(stick.Y) ? new Vector2(Math.Sign(stick.X), 0) : new Vector2(0, Math.Sign(stick.Y));
+        }
+
+        public bool JustPressed(Buttons button)
+        {
+            return state.IsButtonDown(button) && !previousState.IsButtonDown(button);
+        }
+
         /// <summary>
         /// Rumbles a connected controller for the given milliseconds.
         /// </summary>
         public void vibrateFor(float leftMotor, float rightMotor, int milliseconds)
         {
-            if (!VibrationEnabled || !state.IsConnected)
+            if (!VibrationEnabled || !state.IsConnected || keyboard)
                 return;
             GamePad.SetVibration(playerIndex, leftMotor, rightMotor);
             vibrationEndTime = Timer.DefaultTimer.TotalTime + milliseconds;

@@ -1,7 +1,6 @@
 using Quasar;
 using Quasar.GameUtils;
 using Quasar.GameUtils.Sections;
-using RedInvasionLP.Items.Intro;
 using RedInvasionLP.Scenes;
 using RedInvasionLP.Logic;
 using Quasar.Global;

@@ -4,7 +4,6 @@ using Quasar;
 using Quasar.Elements;
 using Quasar.Meshes;
 using Quasar.Particles;
-using Quasar.Materials;
 using RedInvasionLP.Logic.Stage;
 using Microsoft.Xna.Framework;
 

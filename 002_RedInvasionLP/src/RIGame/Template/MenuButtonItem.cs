@@ -2,15 +2,12 @@ using Microsoft.Xna.Framework;
 using Quasar.GUI;
 using Quasar.GUI.Controls.GroupControls;
 using Quasar.GUI.Elements;
-using QuasarGameUtils.Global;
 using Quasar.Textures;
-using QuasarGameUtils.Meshes;
 using Quasar;
 using Quasar.Meshes;
 using Quasar.Meshes.Text;
 using Quasar.Global;
 using Quasar.GameUtils.Template;
-using XBLIGGameUtils.Meshes.Text;
 
 namespace RedInvasionLP.Template
 {

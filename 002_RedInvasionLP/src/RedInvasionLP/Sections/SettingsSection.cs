@@ -19,7 +19,7 @@ namespace RedInvasionLP.Sections
         private Selector cameraSelector;
 
         public SettingsSection()
-            : base(GameSections.Settings, new Layout("", LanguageManager.Texts["SETTINGS_TITLE"], Template.ExtendedGameTemplate.Template))
+            : base(ExtendedGameState.Settings, new Layout("", LanguageManager.Texts["SETTINGS_TITLE"], Template.ExtendedGameTemplate.Template))
         {
             Group mainGroup = new Group(Layout);
             mainGroup.SetId("MainMenuGroup");
@@ -50,7 +50,7 @@ namespace RedInvasionLP.Sections
         private void OnGraphicsClick(Button arg1, Microsoft.Xna.Framework.PlayerIndex arg2)
         {
             Apply();
-            BaseGame.Instance.NextGameSectionId = GameSections.Graphics;
+            BaseGame.Instance.NextGameSectionId = ExtendedGameState.Graphics;
 
         }
 
@@ -156,7 +156,7 @@ namespace RedInvasionLP.Sections
         private void GoBack()
         {
             Apply();            
-            BaseGame.Instance.NextGameSectionId = GameSections.Main;
+            BaseGame.Instance.NextGameSectionId = ExtendedGameState.Main;
         }
 
         public override void MainLoop()

@@ -1,12 +1,9 @@
 using Quasar.Items;
 using Quasar.Items._2D;
 using Microsoft.Xna.Framework;
-using Quasar.Items._3D;
 using Quasar.Global;
-using Quasar.Camera;
 using Quasar.Textures;
 using Quasar.GameUtils.Template;
-using Quasar.Device;
 using Quasar.GUI;
 using Quasar.Meshes.Text;
 

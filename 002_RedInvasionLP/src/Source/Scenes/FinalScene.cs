@@ -1,6 +1,5 @@
 using Quasar.Scenes;
 using Quasar.Elements;
-using Quasar.Graphics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Quasar;

@@ -7,9 +7,7 @@ using RedInvasionLP.Template;
 using Quasar.GUI.Controls;
 using Microsoft.Xna.Framework;
 using Quasar.GUI.Controls.GroupControls;
-using Quasar.GUI.Controls.TemplateControls;
 using Quasar.Input;
-using Quasar.Graphics;
 using Quasar.GameUtils.Player;
 using Quasar.GameUtils.Game;
 

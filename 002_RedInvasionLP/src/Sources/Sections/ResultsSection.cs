@@ -5,21 +5,18 @@ using Quasar;
 using Quasar.GameUtils;
 using Quasar.GUI;
 using Quasar.GUI.Controls;
-using Quasar.Logic;
 using Quasar.Render;
 using RedInvasionLP.Logic;
 using RedInvasionLP.Logic.Mode;
 using RedInvasionLP.Logic.Mode.Campaign;
 using RedInvasionLP.Logic.Stage;
 using RedInvasionLP.Template.Controls;
+using RedInvasionLP.Template;
 using Quasar.GameUtils.Player;
-using Quasar.GameUtils.Scenes;
 using Quasar.GameUtils.Sections;
 using Quasar.GameUtils.Template;
-using Quasar.Policies;
 using Quasar.Input;
 using Quasar.Language;
-using Quasar.Sections;
 using Quasar.GameUtils.Game;
 using Quasar.GameUtils.Logic.Mode;
 
@@ -29,7 +26,7 @@ namespace RedInvasionLP.Sections
     {
         StageResults results;
         public ResultsSection()
-            : base((int)Sections.Results, new Layout("", LanguageManager.Texts["MISSION_SUMMARY_TITLE"], ExtendedGameTemplate.Template))
+            : base(ExtendedGameState.Results, new Layout("", LanguageManager.Texts["MISSION_SUMMARY_TITLE"], ExtendedGameTemplate.Template))
         {
             results = new StageResults(Layout);
             results.OnContinue += new Action(results_OnContinue);
@@ -66,7 +63,7 @@ namespace RedInvasionLP.Sections
         void results_OnRetry()
         {
             GameTemplate.InteractionAudio.Start();
-            BaseGame.Instance.NextGameSectionId = (int)Sections.Loading;
+            BaseGame.Instance.NextGameSectionId = ExtendedGameState.Loading;
         }
 
         void results_OnContinue()
@@ -92,7 +89,7 @@ namespace RedInvasionLP.Sections
                                 if (campaignPersistentData.CampaignUnlockData.TotalMedals >= nextLevel.RequiredMedals)
                                 {
                                     campaignPersistentData.SetLevel(nextLevel);
-                                    BaseGame.Instance.NextGameSectionId = (int)Sections.Loading;
+                                    BaseGame.Instance.NextGameSectionId = ExtendedGameState.Loading;
                                 }
                                 else 
                                     BaseGame.Instance.NextGameSection = new LevelSelectSection();
@@ -111,7 +108,7 @@ namespace RedInvasionLP.Sections
                                 {
                                     campaignPersistentData.SetWorld(nextWorld);
                                     campaignPersistentData.SetLevel(campaignPersistentData.CurrentWorld.Levels[0]);
-                                    BaseGame.Instance.NextGameSectionId = (int)Sections.Loading;
+                                    BaseGame.Instance.NextGameSectionId = ExtendedGameState.Loading;
                                 }
                                 else 
                                     BaseGame.Instance.NextGameSection = new LevelSelectSection();
@@ -122,7 +119,7 @@ namespace RedInvasionLP.Sections
                     }
                 }
                 else
-                    BaseGame.Instance.NextGameSectionId = (int)Sections.Loading;
+                    BaseGame.Instance.NextGameSectionId = ExtendedGameState.Loading;
             }
         }
 
@@ -136,7 +133,7 @@ namespace RedInvasionLP.Sections
 
         public override void MainLoop()
         {
-            Player.SetPresence(GamerPresenceMode.GoodGame);
+            Quasar.GameUtils.Player.Player.SetPresence(GamerPresenceMode.GoodGame);
             base.MainLoop();
         }
     }

@@ -19,8 +19,6 @@ using Quasar.Language;
 using Quasar.Render;
 using Quasar.Meshes;
 using Quasar.Meshes.Text;
-using Quasar.Meshes.Tweens;
-using Quasar.Resources;
 using RedInvasionLP.Logic.Mode.Campaign;
 
 namespace RedInvasionLP.Template.Controls
@@ -90,7 +88,7 @@ namespace RedInvasionLP.Template.Controls
             LayoutData righttopBoxes;
             Layout2D.VerticalRelativeSizeLayout(topBoxes, 0.5f, 10, out lefttopBoxes, out righttopBoxes);
 
-            Stage stage = GameManager.CurrentGame.Stage;
+            var stage = GameManager.CurrentGame.Stage;
             CampaignPersistentGameData data = GameManager.PersistentData as CampaignPersistentGameData;
 
             HUDRectangle lefttopRect = new HUDRectangle(lefttopBoxes);

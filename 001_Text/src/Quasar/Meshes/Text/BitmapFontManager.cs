@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework.Graphics;
 
 using Quasar.Managers;
-using Quasar.Graphics;
 
 
 namespace Quasar.Meshes.Text
@@ -11,6 +10,24 @@ namespace Quasar.Meshes.Text
     /// </summary>
     public class BitmapFontManager : ResourceManager<BitmapFont>
     {
+        private static BitmapFontManager fonts = new BitmapFontManager();
+
+        /// <summary>
+        /// The fonts by name, from Content/Fonts/&lt;name&gt;.fnt.
+        /// </summary>
+        public static BitmapFontManager Fonts { get { return fonts; } }
+
+        private BitmapFontManager()
+            : base("Fonts/")
+        {
+        }
+
+        protected override BitmapFont loadItem(string path)
+        {
+            string file = System.IO.Path.Combine(Global.Engine.ContentManager.RootDirectory, path + ".fnt");
+            return System.IO.File.Exists(file) ? new BitmapFont(file) : null;
+        }
+
         #region Protected
 
         protected override string createDefaultItem(string m, string n)

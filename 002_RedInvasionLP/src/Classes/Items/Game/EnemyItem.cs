@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Quasar.Meshes;
 using Quasar.Shaders;
 using Quasar.Elements;
-using Quasar.Emitters;
 
 
 namespace RedInvasionLP.Items.Game

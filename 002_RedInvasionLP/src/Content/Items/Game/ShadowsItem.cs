@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Quasar;
 using Quasar.Meshes;
-using Quasar.Passes;
 using Quasar.Shaders;
 using Quasar.Textures;
 using RedInvasionLP.Logic.Stage;

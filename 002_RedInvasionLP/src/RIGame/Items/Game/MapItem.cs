@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using QuasarGameUtils.Global;
 using Quasar.Shaders;
 using Microsoft.Xna.Framework;
 using RedInvasionLP.Logic.Stage;
@@ -8,12 +7,9 @@ using Quasar.Meshes;
 using Quasar.Textures;
 using Quasar;
 using Microsoft.Xna.Framework.Graphics;
-using Quasar.GameUtils.Global;
 using Quasar.GameUtils.Logic.Mode;
 using RedInvasionLP.Logic.Mode.Campaign;
 using Quasar.Global;
-using Quasar.Meshes.Misc;
-using QuasarGameUtils.Meshes;
 using Quasar.Particles;
 
 namespace RedInvasionLP.Items.Game

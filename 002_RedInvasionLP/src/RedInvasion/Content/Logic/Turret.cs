@@ -11,6 +11,7 @@ namespace RedInvasionLP.Logic.Stage
         public enum TurretTypes
         {
             Energy,
+            Stock = Energy,
             Standard,
             Bazooka,
             AntiAir,

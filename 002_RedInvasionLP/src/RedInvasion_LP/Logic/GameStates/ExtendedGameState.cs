@@ -2,6 +2,8 @@ namespace RedInvasionLP
 {
     static class ExtendedGameState
     {
+        public const int Main = 0; //main menu
+        public const int Intro = 1; //splash screen
         public const int Playing = 11; //game scene
         public const int Loading = 12; //loading scene
         public const int Settings = 13;

@@ -4,7 +4,6 @@ using Quasar.GUI.Controls;
 using Quasar.GUI;
 using Quasar.Global;
 using Quasar.Input;
-using Quasar.Graphics;
 using Microsoft.Xna.Framework;
 using RedInvasionLP.Logic;
 using Quasar.GameUtils.Game;

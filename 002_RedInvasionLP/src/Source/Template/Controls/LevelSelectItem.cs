@@ -7,18 +7,13 @@ using Quasar.Meshes.Text;
 using Quasar.Global;
 using Microsoft.Xna.Framework;
 using Quasar;
-using Quasar.Graphics;
 using Quasar.Meshes;
 using Quasar.Input;
-using XBLIG.Template.XSection.Section;
 using Quasar.Textures;
-using Quasar.Global.Extensors.Vector3Extensors;
-using XBLIG.GUI.Sections.SectionMenu;
-using XBLIG;
 using RedInvasionLP.Logic;
 using Quasar.Audios;
 using Quasar.GameUtils.Template;
-using Quasar.GUI.Controls.TemplateControls;
+using Quasar.GameUtils.Game;
 using Quasar.Language;
 
 namespace RedInvasionLP.Template.Controls

@@ -72,6 +72,11 @@ namespace Quasar.GameUtils.Storage
 
         #endregion
 
+        /// <summary>
+        /// The container of the game's own data (its settings), on the first device.
+        /// </summary>
+        public string GameContainerName { get; set; }
+
         #region Devices
 
         /// <summary>
@@ -114,6 +119,20 @@ namespace Quasar.GameUtils.Storage
 
             IAsyncResult result = device.BeginOpenContainer(ContainerName(playerIndex), null, null);
             result.AsyncWaitHandle.WaitOne();
+            using (StorageContainer container = device.EndOpenContainer(result))
+            {
+                job(container, parameters);
+            }
+        }
+
+        /// <summary>
+        /// Runs the job in the game's own container, on the local device.
+        /// </summary>
+        public void ExecGame(Action<StorageContainer, object> job, object parameters)
+        {
+            IAsyncResult selected = StorageDevice.BeginShowSelector(PlayerIndex.One, null, null);
+            StorageDevice device = StorageDevice.EndShowSelector(selected);
+            IAsyncResult result = device.BeginOpenContainer(GameContainerName ?? "Game", null, null);
             using (StorageContainer container = device.EndOpenContainer(result))
             {
                 job(container, parameters);

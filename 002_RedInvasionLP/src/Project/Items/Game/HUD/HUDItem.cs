@@ -84,7 +84,7 @@ namespace RedInvasionLP.Items.Game.HUD {
     protected override void DoUpdate() {
       Visible = stage.IsInPlayableState;
 
-      if (stage.Player.State == Player.PlayerStates.Move) {
+      if (stage.Player.State == Player.PlayerStates.Playing) {
         Turret turret = stage.Map.GetTurret(stage.Player.CurrentCell);
         CarePackages package;
         int level;

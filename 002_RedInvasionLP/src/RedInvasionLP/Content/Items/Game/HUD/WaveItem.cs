@@ -6,7 +6,6 @@ using Quasar.Global;
 using Quasar.Language;
 using Quasar.Meshes;
 using Quasar.Meshes.Text;
-using Quasar.Passes;
 using Quasar.Shaders;
 using Quasar.Textures;
 using RedInvasionLP.Logic.Stage;
