@@ -5,6 +5,9 @@ using Quasar.GameUtils.Game;
 using Quasar.GameUtils.Storage;
 using Quasar.GameUtils.XBLIG.Game;
 using Quasar.Global;
+using Quasar;
+using Quasar.Render;
+using Microsoft.Xna.Framework.Graphics;
 
 namespace RedInvasionLP.Tests
 {
@@ -29,6 +32,40 @@ namespace RedInvasionLP.Tests
                 }
                 return PlatformInterface.Instance;
             }
+        }
+
+        /// <summary>
+        /// Makes the game's graphics device (running one frame of the host) and returns it.
+        /// </summary>
+        public static GraphicsDevice Device
+        {
+            get
+            {
+                if (Engine.Device == null)
+                {
+                    var platform = Platform;
+                    game.RunOneFrame();
+                }
+                return Engine.Device;
+            }
+        }
+
+        /// <summary>
+        /// Draws the scene into a new render target of the GUI's size and reads its pixels back.
+        /// </summary>
+        public static Color[] Draw(Scene scene, out int width)
+        {
+            var device = Device;
+            var target = new RenderTarget2D(device, (int)Engine.GUIWidth, (int)Engine.GUIHeight, false, SurfaceFormat.Color, DepthFormat.Depth24);
+            var pass = new RenderPass2D(target);
+            pass.MustClearColor = pass.MustClearDepth = true;
+            pass.addSource(scene);
+            pass.Render();
+            device.SetRenderTarget(null);
+            width = target.Width;
+            var pixels = new Color[target.Width * target.Height];
+            target.GetData(pixels);
+            return pixels;
         }
 
         /// <summary>

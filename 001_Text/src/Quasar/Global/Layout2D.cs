@@ -4,7 +4,7 @@ namespace Quasar.Global
 {
     /// <summary>
     /// Splits boxes of the screen into smaller ones. A box is its centre and size, with Y going up.
-    /// Horizontal layouts stack their parts from the top down; vertical ones set them side by side from the left.
+    /// Horizontal layouts set their parts side by side; vertical ones stack them.
     /// </summary>
     public static class Layout2D
     {
@@ -45,20 +45,9 @@ namespace Quasar.Global
         }
 
         /// <summary>
-        /// A top part of the fixed height and a bottom part with the rest.
-        /// </summary>
-        public static void HorizontalFixedFloatLayout(LayoutData layout, float fixedSize, float margin, out LayoutData top, out LayoutData bottom)
-        {
-            float l, t, r, b;
-            Edges(layout, out l, out t, out r, out b);
-            top = FromEdges(l, t, r, t - fixedSize);
-            bottom = FromEdges(l, t - fixedSize - margin, r, b);
-        }
-
-        /// <summary>
         /// A left part of the fixed width and a right part with the rest.
         /// </summary>
-        public static void VerticalFixedFloatLayout(LayoutData layout, float fixedSize, float margin, out LayoutData left, out LayoutData right)
+        public static void HorizontalFixedFloatLayout(LayoutData layout, float fixedSize, float margin, out LayoutData left, out LayoutData right)
         {
             float l, t, r, b;
             Edges(layout, out l, out t, out r, out b);
@@ -67,22 +56,33 @@ namespace Quasar.Global
         }
 
         /// <summary>
-        /// A left part with the rest and a right part of the fixed width.
+        /// A top part of the fixed height and a bottom part with the rest.
         /// </summary>
-        public static void VerticalFloatFixedLayout(LayoutData layout, float fixedSize, float margin, out LayoutData left, out LayoutData right)
+        public static void VerticalFixedFloatLayout(LayoutData layout, float fixedSize, float margin, out LayoutData top, out LayoutData bottom)
         {
             float l, t, r, b;
             Edges(layout, out l, out t, out r, out b);
-            left = FromEdges(l, t, r - fixedSize - margin, b);
-            right = FromEdges(r - fixedSize, t, r, b);
+            top = FromEdges(l, t, r, t - fixedSize);
+            bottom = FromEdges(l, t - fixedSize - margin, r, b);
         }
 
         /// <summary>
-        /// A left part of the given share of the width and a right part with the rest.
+        /// A bottom part of the fixed height (given first) under a part with the rest.
         /// </summary>
-        public static void VerticalRelativeSizeLayout(LayoutData layout, float share, float margin, out LayoutData left, out LayoutData right)
+        public static void VerticalFloatFixedLayout(LayoutData layout, float fixedSize, float margin, out LayoutData bottom, out LayoutData top)
         {
-            VerticalFixedFloatLayout(layout, (layout.size.X - margin) * share, margin, out left, out right);
+            float l, t, r, b;
+            Edges(layout, out l, out t, out r, out b);
+            bottom = FromEdges(l, b + fixedSize, r, b);
+            top = FromEdges(l, t, r, b + fixedSize + margin);
+        }
+
+        /// <summary>
+        /// A top part of the given share of the height and a bottom part with the rest.
+        /// </summary>
+        public static void VerticalRelativeSizeLayout(LayoutData layout, float share, float margin, out LayoutData top, out LayoutData bottom)
+        {
+            VerticalFixedFloatLayout(layout, (layout.size.Y - margin) * share, margin, out top, out bottom);
         }
 
         public static void InsideBorderLayout(LayoutData layout, float border, out LayoutData inside)

@@ -4,13 +4,18 @@ using Quasar.Render;
 namespace Quasar.Meshes
 {
     /// <summary>
-    /// A solid cube standing on its base, lit by the scene's light. It also stands in for every missing model.
+    /// A solid cube around its centre, lit by the scene's light.
     /// </summary>
     public class Cube : Mesh
     {
         private static readonly Vector3[] normals = { Vector3.Up, Vector3.Down, Vector3.Left, Vector3.Right, Vector3.Forward, Vector3.Backward };
 
         private float size;
+
+        /// <summary>
+        /// How high the cube's centre is over the item's origin.
+        /// </summary>
+        protected float centerHeight;
 
         public Cube()
             : this(1)
@@ -26,7 +31,7 @@ namespace Quasar.Meshes
         {
             Vector4 c = color * FirstMaterial.DiffuseWithAlpha;
             float h = size * 0.5f;
-            Vector3 center = new Vector3(0, h, 0);
+            Vector3 center = new Vector3(0, centerHeight, 0);
             foreach (Vector3 n in normals)
             {
                 Vector3 side = n.Y != 0 ? Vector3.Right : Vector3.Up;

@@ -86,11 +86,25 @@ namespace Quasar.Render
 
             VertexPositionColorTexture[] data = vertices.ToArray();
             vertices.Clear();
+            byte maxAlpha = 0, minAlpha = 255;
+            foreach (VertexPositionColorTexture vertex in data)
+            {
+                maxAlpha = System.Math.Max(maxAlpha, vertex.Color.A);
+                minAlpha = System.Math.Min(minAlpha, vertex.Color.A);
+            }
+            if (maxAlpha == 0)
+                return;
+
+            // what can be seen through does not hide what is drawn after it
+            DepthStencilState depth = device.DepthStencilState;
+            if (minAlpha < 255 && depth == DepthStencilState.Default)
+                device.DepthStencilState = DepthStencilState.DepthRead;
             foreach (EffectPass pass in effect.CurrentTechnique.Passes)
             {
                 pass.Apply();
                 device.DrawUserPrimitives(PrimitiveType.TriangleList, data, 0, data.Length / 3);
             }
+            device.DepthStencilState = depth;
         }
 
         /// <summary>

@@ -212,10 +212,17 @@ namespace Quasar.GameUtils.Game
                 PlatformInterface.Instance.Update();
             if (nextGameSection != null || nextGameSectionId >= 0)
                 SwitchSection();
-            if (currentGameSection != null)
-                currentGameSection.MainLoop();
+            GameSection current = currentGameSection;
+            if (current != null)
+            {
+                current.MainLoop();
+                current.UpdateScenes();
+            }
             foreach (ExtraSection section in extraSections.ToArray())
+            {
                 section.MainLoop();
+                section.UpdateScenes();
+            }
         }
 
         public override void Render()

@@ -64,7 +64,14 @@ namespace Quasar.GameUtils.Sections
             extraRenderProcesses.Add(renderProcess);
         }
 
+        /// <summary>
+        /// The section's work of the frame; its scenes are updated after it.
+        /// </summary>
         public virtual void MainLoop()
+        {
+        }
+
+        public void UpdateScenes()
         {
             foreach (Scene scene in scenes.ToArray())
             {
@@ -80,13 +87,12 @@ namespace Quasar.GameUtils.Sections
             mainRenderPass.Render();
         }
 
+        /// <summary>
+        /// Lets go of the scenes and processes; what a section makes, it disposes itself.
+        /// </summary>
         public virtual void Dispose()
         {
-            foreach (RenderProcess renderProcess in extraRenderProcesses)
-                renderProcess.Dispose();
             extraRenderProcesses.Clear();
-            foreach (Scene scene in scenes)
-                scene.Dispose();
             scenes.Clear();
         }
     }
