@@ -65,6 +65,7 @@ namespace RedInvasionLP.Tests
             width = target.Width;
             var pixels = new Color[target.Width * target.Height];
             target.GetData(pixels);
+            target.Dispose();
             return pixels;
         }
 

@@ -11,15 +11,20 @@ namespace Quasar.Render
     {
         private RenderPass2D finalRenderPass;
         private bool enabled = true;
+        private bool ownsRenderTarget;
 
         public RenderProcess(RenderPass2D renderPass)
         {
             finalRenderPass = renderPass;
         }
 
+        /// <summary>
+        /// A process that draws the scene into the render target, which it disposes with itself.
+        /// </summary>
         public RenderProcess(RenderTarget2D renderTarget, Scene scene)
             : this(new RenderPass2D(renderTarget))
         {
+            ownsRenderTarget = true;
             finalRenderPass.addSource(scene);
         }
 
@@ -29,9 +34,13 @@ namespace Quasar.Render
 
         public bool Enabled { get { return enabled; } set { enabled = value; } }
 
+        /// <summary>
+        /// Draws into the render target; an owned one is disposed with the process.
+        /// </summary>
         public void SetRenderTarget(RenderTarget2D renderTarget, bool owned)
         {
             finalRenderPass.RenderTarget = renderTarget;
+            ownsRenderTarget = owned;
         }
 
         public void addSource(Scene scene)
@@ -48,6 +57,9 @@ namespace Quasar.Render
         public virtual void Dispose()
         {
             enabled = false;
+            if (ownsRenderTarget && RenderTarget != null)
+                RenderTarget.Dispose();
+            ownsRenderTarget = false;
         }
     }
 }

@@ -12,6 +12,7 @@ namespace Quasar.Textures
     {
         private static Texture2D placeholder;
         private static ResourceDictionary<Texture2D> textures = new ResourceDictionary<Texture2D>(name => LoadTexture("Textures/" + name));
+        private static ResourceDictionary<Texture2D> files = new ResourceDictionary<Texture2D>(Load);
 
         public static ResourceDictionary<Texture2D> Textures { get { return textures; } }
 
@@ -32,9 +33,14 @@ namespace Quasar.Textures
         }
 
         /// <summary>
-        /// Loads the texture of the content folder at the path (without extension).
+        /// The texture of the content folder at the path (without extension), loaded once.
         /// </summary>
         public static Texture2D LoadTexture(string path)
+        {
+            return files[path];
+        }
+
+        private static Texture2D Load(string path)
         {
             string file = Path.Combine(Engine.ContentManager.RootDirectory, path + ".png");
             if (!File.Exists(file))

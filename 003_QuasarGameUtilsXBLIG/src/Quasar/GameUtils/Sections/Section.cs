@@ -88,10 +88,13 @@ namespace Quasar.GameUtils.Sections
         }
 
         /// <summary>
-        /// Lets go of the scenes and processes; what a section makes, it disposes itself.
+        /// Disposes the render processes (and the render targets they own) and lets go of the scenes, which
+        /// the section that made them disposes.
         /// </summary>
         public virtual void Dispose()
         {
+            foreach (RenderProcess renderProcess in extraRenderProcesses)
+                renderProcess.Dispose();
             extraRenderProcesses.Clear();
             scenes.Clear();
         }
