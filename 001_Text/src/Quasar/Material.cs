@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Quasar.Shaders;
 
 namespace Quasar
 {
@@ -40,8 +39,6 @@ namespace Quasar
                     textures.Add(value);
             }
         }
-
-        public Shader Shader { get; set; }
 
         public Vector3 Diffuse { get { return diffuse; } set { diffuse = value; } }
 

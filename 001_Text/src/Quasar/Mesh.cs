@@ -13,7 +13,8 @@ namespace Quasar
     {
         #region Fields
 
-        private List<Material> materials = new List<Material>();
+        protected List<Material> materials = new List<Material>();
+        protected Shader shader;
         private Vector2 offset;
 
         #endregion
@@ -33,7 +34,7 @@ namespace Quasar
 
         public Texture2D Texture { get { return FirstMaterial.Texture; } set { FirstMaterial.Texture = value; } }
 
-        public Shader Shader { get { return FirstMaterial.Shader; } set { FirstMaterial.Shader = value; } }
+        public Shader Shader { get { return shader; } set { shader = value; } }
 
         public Vector3 Diffuse { get { return FirstMaterial.Diffuse; } set { FirstMaterial.Diffuse = value; } }
 
@@ -75,7 +76,31 @@ namespace Quasar
             return new Color(Vector4.Clamp(c, Vector4.Zero, Vector4.One));
         }
 
-        public abstract void Draw(Matrix world, Vector4 color);
+        /// <summary>
+        /// Draws the mesh in the world of its item. A mesh that renders itself material by material gets its
+        /// Render called, which hands it to the scene's sorter.
+        /// </summary>
+        public virtual void Draw(Matrix world, Vector4 color)
+        {
+            Transform motion = new Transform();
+            motion.Matrix = world;
+            Render(motion);
+        }
+
+        public virtual void Render(Transform motion)
+        {
+        }
+
+        /// <summary>
+        /// Draws the part of the mesh of one material.
+        /// </summary>
+        public virtual void RenderMaterial(Transform motion, int material)
+        {
+        }
+
+        public virtual void Dispose()
+        {
+        }
 
         public virtual Mesh Clone()
         {

@@ -35,6 +35,8 @@ namespace Quasar
 
         public List<Element> Elements { get { return elements; } }
 
+        public List<Light> DefaultLights { get { return lights; } }
+
         /// <summary>
         /// Whether the scene is flat (drawn without depth, over what is already there).
         /// </summary>
@@ -78,6 +80,7 @@ namespace Quasar
                 Renderer.LightDirection = Vector3.Normalize(lights[0].Transform.Translation);
                 Renderer.AmbientLight = Vector3.Clamp(lights[0].Ambient, new Vector3(0.2f), Vector3.One);
             }
+            SceneRenderData.CurrentRenderData = new SceneRenderData(this);
             Renderer.Begin(Is2D);
             foreach (Element element in elements.ToArray())
                 element.Draw(Matrix.Identity, Vector4.One);

@@ -69,6 +69,11 @@ namespace Quasar
         /// </summary>
         public Vector3 YVector { get { return Vector3.Normalize(Matrix.Up); } }
 
+        /// <summary>
+        /// The element's own Z axis in its parent.
+        /// </summary>
+        public Vector3 ZVector { get { return Vector3.Normalize(Matrix.Backward); } }
+
         #endregion
     }
 }

@@ -45,13 +45,34 @@ namespace Microsoft.Xna.Framework.GamerServices
 
     public class GamerPrivileges
     {
+        internal GamerPrivileges(bool online)
+        {
+            AllowOnlineSessions = online;
+        }
+
         /// <summary>
         /// No profile of this stand-in may buy: there is no marketplace.
         /// </summary>
         public bool AllowPurchaseContent { get { return false; } }
+
+        /// <summary>
+        /// Profiles signed in to this stand-in's LIVE may play online sessions.
+        /// </summary>
+        public bool AllowOnlineSessions { get; private set; }
     }
 
-    public class FriendCollection : List<Gamer>
+    public class FriendGamer : Gamer
+    {
+        FriendGamer(string gamertag)
+            : base(gamertag)
+        {
+        }
+    }
+
+    /// <summary>
+    /// A profile's friends; this stand-in's LIVE has no friends lists.
+    /// </summary>
+    public class FriendCollection : List<FriendGamer>
     {
     }
 
@@ -62,7 +83,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         PlayerIndex playerIndex;
         bool isSignedInToLive;
-        GamerPrivileges privileges = new GamerPrivileges();
+        GamerPrivileges privileges;
 
         public PlayerIndex PlayerIndex { get { return playerIndex; } }
 
@@ -75,6 +96,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         {
             this.playerIndex = playerIndex;
             this.isSignedInToLive = isSignedInToLive;
+            privileges = new GamerPrivileges(isSignedInToLive);
         }
 
         public FriendCollection GetFriends()

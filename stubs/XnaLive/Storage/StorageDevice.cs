@@ -3,7 +3,6 @@
 // environment variable REDINVASION_SAVE_DIR names; a container is a folder in it.
 using System;
 using System.IO;
-using System.Threading;
 using Microsoft.Xna.Framework;
 
 namespace Microsoft.Xna.Framework.Storage
@@ -35,47 +34,22 @@ namespace Microsoft.Xna.Framework.Storage
         /// </summary>
         public static IAsyncResult BeginShowSelector(PlayerIndex player, AsyncCallback callback, object state)
         {
-            return Completed(new StorageDevice(), callback, state);
+            return CompletedAsyncResult.Complete(new StorageDevice(), callback, state);
         }
 
         public static StorageDevice EndShowSelector(IAsyncResult result)
         {
-            return (StorageDevice)((CompletedResult)result).Value;
+            return CompletedAsyncResult.Value<StorageDevice>(result);
         }
 
         public IAsyncResult BeginOpenContainer(string displayName, AsyncCallback callback, object state)
         {
-            return Completed(new StorageContainer(Path.Combine(RootFolder, displayName)), callback, state);
+            return CompletedAsyncResult.Complete(new StorageContainer(Path.Combine(RootFolder, displayName)), callback, state);
         }
 
         public StorageContainer EndOpenContainer(IAsyncResult result)
         {
-            return (StorageContainer)((CompletedResult)result).Value;
-        }
-
-        static IAsyncResult Completed(object value, AsyncCallback callback, object state)
-        {
-            CompletedResult result = new CompletedResult(value, state);
-            if (callback != null)
-                callback(result);
-            return result;
-        }
-
-        sealed class CompletedResult : IAsyncResult
-        {
-            readonly object state;
-            public readonly object Value;
-
-            public CompletedResult(object value, object state)
-            {
-                Value = value;
-                this.state = state;
-            }
-
-            public object AsyncState { get { return state; } }
-            public WaitHandle AsyncWaitHandle { get { return new ManualResetEvent(true); } }
-            public bool CompletedSynchronously { get { return true; } }
-            public bool IsCompleted { get { return true; } }
+            return CompletedAsyncResult.Value<StorageContainer>(result);
         }
     }
 }

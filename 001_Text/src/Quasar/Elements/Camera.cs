@@ -13,6 +13,8 @@ namespace Quasar.Elements
 
         public Matrix View { get { return cameraTransform.Matrix; } }
 
+        public Matrix CameraTransform { get { return cameraTransform.Matrix; } }
+
         public Matrix Projection { get { return projection; } }
 
         protected override void DoUpdate()

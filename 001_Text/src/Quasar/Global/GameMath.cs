@@ -70,6 +70,11 @@ namespace Quasar.Global
         public const float Pi = MathHelper.Pi;
         public const float PiOver2 = MathHelper.PiOver2;
 
+        public static long ParseLong(string text)
+        {
+            return long.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
         public static bool Between(int min, int max, int value)
         {
             return value >= min && value <= max;

@@ -38,6 +38,11 @@ namespace Quasar.Global
 
         public float TimeScale { get { return timeScale; } set { timeScale = value; } }
 
+        /// <summary>
+        /// Whether the timer runs (is not paused).
+        /// </summary>
+        public bool Enabled { get { return !paused; } }
+
         #endregion
 
         #region Methods

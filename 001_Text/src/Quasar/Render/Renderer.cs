@@ -32,6 +32,24 @@ namespace Quasar.Render
         #endregion
 
         /// <summary>
+        /// The effect everything is drawn with.
+        /// </summary>
+        public static BasicEffect Effect
+        {
+            get
+            {
+                GraphicsDevice device = Engine.Device;
+                if (effect == null || effect.GraphicsDevice != device)
+                {
+                    effect = new BasicEffect(device);
+                    effect.VertexColorEnabled = true;
+                    effect.TextureEnabled = true;
+                }
+                return effect;
+            }
+        }
+
+        /// <summary>
         /// Sets the device up for drawing a 2D scene (no depth) or a 3D one.
         /// </summary>
         public static void Begin(bool is2D)
@@ -73,12 +91,7 @@ namespace Quasar.Render
                 return;
 
             GraphicsDevice device = Engine.Device;
-            if (effect == null || effect.GraphicsDevice != device)
-            {
-                effect = new BasicEffect(device);
-                effect.VertexColorEnabled = true;
-                effect.TextureEnabled = true;
-            }
+            BasicEffect effect = Effect;
             effect.World = world;
             effect.View = View;
             effect.Projection = Projection;

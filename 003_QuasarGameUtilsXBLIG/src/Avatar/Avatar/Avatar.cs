@@ -762,7 +762,7 @@ namespace Quasar.GameUtils.XBLIG.Avatar
             if (monitorize)
             {
                 this.playerIndex = playerIndex;
-                this.lastGamer = Game.PlatformInterface.Instance.GetGamer(playerIndex);
+                this.lastGamer = Quasar.GameUtils.Game.PlatformInterface.Instance.GetGamer(playerIndex);
             }
 
             Initialize(AvatarUtils.GetAvatarDescription(playerIndex), false);
@@ -879,7 +879,7 @@ namespace Quasar.GameUtils.XBLIG.Avatar
         {
             if (monitorizePlayerIndex)
             {
-                Quasar.GameUtils.Game.ISignedInGamer gamer = Game.PlatformInterface.Instance.GetGamer(playerIndex);
+                Quasar.GameUtils.Game.ISignedInGamer gamer = Quasar.GameUtils.Game.PlatformInterface.Instance.GetGamer(playerIndex);
 
                 if (gamer != lastGamer)
                 {

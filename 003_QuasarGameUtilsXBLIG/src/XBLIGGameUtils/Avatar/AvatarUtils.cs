@@ -1,6 +1,5 @@
 using System;
 
-using Quasar.GameUtils.Avatar;
 using Quasar.GameUtils.Player;
 using Quasar.GameUtils.XBLIG.Network;
 

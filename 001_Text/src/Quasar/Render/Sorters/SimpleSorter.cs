@@ -1,12 +1,18 @@
 namespace Quasar.Render.Sorters
 {
     /// <summary>
-    /// Draws a scene's elements in the order they were added.
+    /// Draws the meshes handed to it in the order they come, material by material.
     /// </summary>
     public class SimpleSorter
     {
         private static SimpleSorter instance = new SimpleSorter();
 
         public static SimpleSorter Instance { get { return instance; } }
+
+        public void Add(Mesh mesh, Transform motion)
+        {
+            for (int i = 0; i < mesh.Materials.Count; i++)
+                mesh.RenderMaterial(motion, i);
+        }
     }
 }

@@ -1,5 +1,4 @@
 using Quasar.GameUtils.Actions;
-using Microsoft.Xna.Framework.Avatar;
 
 namespace Quasar.GameUtils.XBLIG.Avatar
 {

@@ -6,8 +6,6 @@ using Quasar.GameUtils.Network;
 using Quasar.GameUtils.XBLIG.Game;
 using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.GamerServices;
-using Quasar.GameUtils.Async;
-using Quasar.GameUtils.AsyncWrappers;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Quasar.GameUtils.XBLIG.Network

@@ -5,7 +5,7 @@ using System.Text;
 using Quasar.GameUtils.Scores;
 using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.GamerServices;
-using Quasar.Global.Timer;
+using static Quasar.Global.Timer;
 using Math = System.Math;
 using Quasar.GameUtils.Logic;
 
