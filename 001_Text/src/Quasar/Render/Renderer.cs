@@ -15,6 +15,7 @@ namespace Quasar.Render
 
         private static BasicEffect effect;
         private static List<VertexPositionColorTexture> vertices = new List<VertexPositionColorTexture>();
+        private static VertexPositionColorTexture[] data = new VertexPositionColorTexture[0];
 
         #endregion
 
@@ -62,7 +63,7 @@ namespace Quasar.Render
         }
 
         /// <summary>
-        /// Starts a batch of triangles; AddTriangle fills it and Flush draws it.
+        /// Adds a vertex to the batch of triangles that Flush draws.
         /// </summary>
         public static void AddVertex(Vector3 position, Color color, Vector2 uv)
         {
@@ -97,11 +98,15 @@ namespace Quasar.Render
             effect.Projection = Projection;
             effect.Texture = texture ?? TextureManager.Placeholder;
 
-            VertexPositionColorTexture[] data = vertices.ToArray();
+            int count = vertices.Count;
+            if (data.Length < count)
+                data = new VertexPositionColorTexture[count];
+            vertices.CopyTo(data);
             vertices.Clear();
             byte maxAlpha = 0, minAlpha = 255;
-            foreach (VertexPositionColorTexture vertex in data)
+            for (int i = 0; i < count; i++)
             {
+                VertexPositionColorTexture vertex = data[i];
                 maxAlpha = System.Math.Max(maxAlpha, vertex.Color.A);
                 minAlpha = System.Math.Min(minAlpha, vertex.Color.A);
             }
@@ -115,7 +120,7 @@ namespace Quasar.Render
             foreach (EffectPass pass in effect.CurrentTechnique.Passes)
             {
                 pass.Apply();
-                device.DrawUserPrimitives(PrimitiveType.TriangleList, data, 0, data.Length / 3);
+                device.DrawUserPrimitives(PrimitiveType.TriangleList, data, 0, count / 3);
             }
             device.DepthStencilState = depth;
         }
