@@ -1,11 +1,14 @@
 using System;
-using System.Reflection;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Quasar.Global;
+using Quasar.GUI;
 using Quasar.Input;
 using RedInvasionLP.Logic.Mode.Campaign;
 using RedInvasionLP.Logic.Stage;
+using RedInvasionLP.Scenes;
+using RedInvasionLP.Template;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -13,39 +16,47 @@ namespace RedInvasionLP.Tests
 {
     /// <summary>
     /// Plays a level of the shipped Levels.xml through the game's StageLoader and Stage, one frame at a time,
-    /// with the controller state a player would give.
+    /// with the keys a player would press on the keyboard that stands in for the controller.
     /// </summary>
     class StageDriver
     {
         public readonly Stage Stage;
-        readonly DefaultXboxGamepadGroup input;
+        readonly UpgradeLayout upgradeLayout;
 
-        public Turret.TurretTypes PurchaseChoice = Turret.TurretTypes.Standard;
+        // the keys of the left stick that point at each option of the upgrade wheel, clockwise from the top
+        static readonly Keys[][] WheelDirections = {
+            new[] { Keys.Up }, new[] { Keys.Up, Keys.Right }, new[] { Keys.Right }, new[] { Keys.Down, Keys.Right },
+            new[] { Keys.Down }, new[] { Keys.Down, Keys.Left }, new[] { Keys.Left }, new[] { Keys.Up, Keys.Left } };
 
         public StageDriver(int world, int level)
         {
+            var device = TestHost.Device;
+            TemplateManager.Templates.AddTemplate(ExtendedGameTemplate.Template, new ExtendedGameTemplate());
+            InputManager.ClearIndices();
+            InputManager.ClearForcedPlayerIndex();
             StageLoader.Instance.StageParameters = new StageParameters
             {
                 Level = WorldDefinitionManager.GetWorld(world).Levels[level],
                 PlayerIndex = PlayerIndex.One
             };
             Stage = (Stage)StageLoader.Instance.LoadStage();
-            Stage.Player.OnHideTurretPurchaseScreen += () => PurchaseChoice;
-            input = (DefaultXboxGamepadGroup)typeof(Player)
-                .GetField("inputGroup", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Stage.Player);
+            upgradeLayout = new UpgradeLayout(Stage);
 
             Stage.StartGame();
-            Stage.MessageAccepted();
+            Press(Keys.Enter);
         }
 
         public Player Player { get { return Stage.Player; } }
 
-        public void Frame(Buttons buttons = 0, Vector2 stick = default(Vector2), float rightTrigger = 0)
+        /// <summary>
+        /// Runs a frame with the keys of the keyboard that stands in for the controller held, as the stage section does.
+        /// </summary>
+        public void Frame(params Keys[] keys)
         {
             Timer.DefaultTimer.Clock(1 / 60f);
-            input.Update(new GamePadState(new GamePadThumbSticks(stick, Vector2.Zero),
-                new GamePadTriggers(0, rightTrigger), new GamePadButtons(buttons), new GamePadDPad()));
+            InputManager.Update(new KeyboardState(keys));
             Stage.Update();
+            upgradeLayout.Update();
         }
 
         public void Frames(int count)
@@ -67,9 +78,9 @@ namespace RedInvasionLP.Tests
             }
         }
 
-        public void Press(Buttons button)
+        public void Press(Keys key)
         {
-            Frame(button);
+            Frame(key);
             Frame();
         }
 
@@ -81,7 +92,8 @@ namespace RedInvasionLP.Tests
             for (int i = 0; i < 2000 && Player.CurrentCell != cell; i++)
             {
                 Vector2 delta = cell * 10f - Player.CursorPoint;
-                Frame(0, new Vector2(Math.Sign(delta.X), -Math.Sign(delta.Y)) * (delta.Length() > 5 ? 1f : 0.3f));
+                Frame((delta.X > 4 ? new[] { Keys.Right } : delta.X < -4 ? new[] { Keys.Left } : new Keys[0])
+                    .Concat(delta.Y > 4 ? new[] { Keys.Down } : delta.Y < -4 ? new[] { Keys.Up } : new Keys[0]).ToArray());
             }
             Frames(30);
             if (Player.CurrentCell != cell)
@@ -89,16 +101,19 @@ namespace RedInvasionLP.Tests
         }
 
         /// <summary>
-        /// Builds the chosen turret on the cell as a player does: right trigger for the menu, A to build, B to leave build mode.
+        /// Builds the turret on the cell as a player does: right trigger (C) opens the upgrade wheel, the stick points
+        /// at the turret's option (the level's available turrets in order, clockwise from the top), releasing the
+        /// trigger chooses it, A builds, B leaves build mode.
         /// </summary>
         public void Build(Int2 cell, Turret.TurretTypes type)
         {
             MoveCursorTo(cell);
-            PurchaseChoice = type;
-            Frame(0, Vector2.Zero, 1);
-            Frame();
-            Press(Buttons.A);
-            Press(Buttons.B);
+            int option = Enumerable.Range(0, (int)type).Count(i => Stage.LevelDefinition.IsTurretAvailable((Turret.TurretTypes)i));
+            Frame(Keys.C);
+            Frame(WheelDirections[option].Concat(new[] { Keys.C }).ToArray());
+            Frame(WheelDirections[option]);
+            Press(Keys.Enter);
+            Press(Keys.Escape);
         }
     }
 }

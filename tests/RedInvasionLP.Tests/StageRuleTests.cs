@@ -89,7 +89,7 @@ namespace RedInvasionLP.Tests
             var paid = 0;
             game.Stage.OnActionPerformed += (cell, money) => paid += money;
             game.MoveCursorTo(new Int2(10, 4));
-            game.Press(Buttons.Y);
+            game.Press(Keys.Y);
             Assert.True(game.Stage.Map.IsTurretPlaced(new Int2(10, 4)));
             Assert.Equal(0, paid);
         }

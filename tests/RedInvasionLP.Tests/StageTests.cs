@@ -57,15 +57,15 @@ namespace RedInvasionLP.Tests
             var charged = 0;
             game.Stage.OnActionPerformed += (cell, money) => charged = money;
 
-            game.Press(Buttons.A);
+            game.Press(Keys.Enter);
             Assert.Equal(Turret.TurretUpgradeLevel.Stock, turret.UpgradeLevel);
 
             game.RunUntil(() => turret.CanApplyUpgrades);
-            game.Press(Buttons.A);
+            game.Press(Keys.Enter);
             Assert.Equal(Turret.TurretUpgradeLevel.Level1, turret.UpgradeLevel);
             Assert.Equal(-120, charged);
 
-            game.Press(Buttons.Y);
+            game.Press(Keys.Y);
             Assert.Null(game.Stage.Map.GetTurret(TurretPointByRoad));
             Assert.Equal((200 + 120) * 8 / 10, charged);
         }
@@ -95,12 +95,12 @@ namespace RedInvasionLP.Tests
             game.RunUntil(() => pad != null);
 
             game.MoveCursorTo(pad.Value);
-            game.Press(Buttons.A);
+            game.Press(Keys.Enter);
             Assert.True(game.Player.HasCarePackage);
             Assert.Equal(CarePackages.Money, game.Player.CarePackageType);
 
             var money = game.Player.Money;
-            game.Press(Buttons.X);
+            game.Press(Keys.X);
             Assert.False(game.Player.HasCarePackage);
             Assert.Equal(money + GameGlobals.CarePackageMoneyAmount, game.Player.Money);
         }

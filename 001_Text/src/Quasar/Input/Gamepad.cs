@@ -69,6 +69,7 @@ namespace Quasar.Input
         private GamePadState state;
         private GamePadState previousState;
         private bool keyboard;
+        private Vector2 stickDirection;
         private Vector2 menuDirection;
         private bool menuDirectionChanged;
         private long vibrationEndTime = -1;
@@ -83,6 +84,11 @@ namespace Quasar.Input
         /// Whether a controller (or the keyboard standing in for it) is there.
         /// </summary>
         public bool Connected { get { return state.IsConnected || keyboard; } }
+
+        /// <summary>
+        /// The direction the left stick or pad points to, as far as it is pushed.
+        /// </summary>
+        public Vector2 StickDirection { get { return stickDirection; } }
 
         /// <summary>
         /// The direction the stick or pad points the menus to: one of the four, or none.
@@ -113,7 +119,9 @@ namespace Quasar.Input
             keyboard = !padState.IsConnected && playerIndex == PlayerIndex.One;
             state = keyboard ? KeyboardGamePad.GetState(keyboardState) : padState;
 
-            Vector2 direction = Direction(state);
+            stickDirection = Direction(state);
+            Vector2 direction = stickDirection.Length() < 0.5f ? Vector2.Zero : Math.Abs(stickDirection.X) > Math.Abs(stickDirection.Y) ?
+                new Vector2(Math.Sign(stickDirection.X), 0) : new Vector2(0, Math.Sign(stickDirection.Y));
             menuDirectionChanged = direction != menuDirection;
             if (menuDirectionChanged)
             {
@@ -135,9 +143,7 @@ namespace Quasar.Input
             if (state.DPad.Right == ButtonState.Pressed) stick.X = 1;
             if (state.DPad.Up == ButtonState.Pressed) stick.Y = 1;
             if (state.DPad.Down == ButtonState.Pressed) stick.Y = -1;
-            if (stick.Length() < 0.5f)
-                return Vector2.Zero;
-            return Math.Abs(stick.X) > Math.Abs(stick.Y) ? new Vector2(Math.Sign(stick.X), 0) : new Vector2(0, Math.Sign(stick.Y));
+            return stick;
         }
 
         public bool JustPressed(Buttons button)

@@ -176,7 +176,7 @@ namespace Quasar.Input
             Vector2 movement = Vector2.Zero;
             for (PlayerIndex i = PlayerIndex.One; i <= PlayerIndex.Four; i++)
                 if (Drives(i))
-                    movement += Gamepad.Instance(i).MenuDirection;
+                    movement += Gamepad.Instance(i).StickDirection;
             return movement;
         }
 
