@@ -55,7 +55,11 @@ namespace RedInvasionLP.Tests
             var font = BitmapFontManager.Fonts["HUD_Small"];
             Assert.True(font.MeasureString("WAVE") > font.MeasureString("W"));
             Assert.Equal(font.MeasureString("ab"), font.MeasureString("ab\na"));
-            Assert.Equal(font.MeasureString("W"), font.MeasureString("W\u03E8"));
+            Assert.Equal(font.MeasureString("W"), font.MeasureString("W\u2603"));
+            // the icons the game draws: buttons, medals, objective marks
+            foreach (var name in new[] { "Standard", "HUD_Small", "HUD_Big" })
+                foreach (var icon in "\u03E8\u03E9\u03EA\u03EB\u03EC\u03ED\u03F4\u03F5\u03F7\u03F8")
+                    Assert.True(BitmapFontManager.Fonts[name].MeasureString(icon.ToString()) > 0, name + " lacks U+" + ((int)icon).ToString("X4"));
         }
 
         [Fact]
