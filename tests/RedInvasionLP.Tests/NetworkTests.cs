@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using Quasar.GameUtils.Game;
 using Quasar.GameUtils.Network;
 using Quasar.GameUtils.Scores;
@@ -10,6 +11,7 @@ using Quasar.GameUtils.XBLIG.Avatar;
 using Quasar.GameUtils.XBLIG.Network;
 using Quasar.GameUtils.XBLIG.Scores;
 using Quasar.Global;
+using Quasar.Meshes.SkinnedBodies;
 using Xunit;
 
 namespace RedInvasionLP.Tests
@@ -108,11 +110,38 @@ namespace RedInvasionLP.Tests
         {
             var gamer = OnlineGamers()[0];
             var avatar = new Avatar(gamer.PlayerIndex, true);
+            // before any animation it stands in its bind pose
+            Assert.Equal(71, avatar.Bones.Count);
             avatar.StartAnimation(AvatarGenderNeutralAnimationPreset.Angry, true, false);
             avatar.Update();
 
             Assert.True(avatar.IsAnimating);
             Assert.Equal(avatar.BodyType == AvatarBodyType.Male ? AvatarAnimationPreset.MaleAngry : AvatarAnimationPreset.FemaleAngry, avatar.CurrentAnimationPreset);
+            Assert.Equal(71, avatar.Bones.Count);
+            avatar.Dispose();
+        }
+
+        [Fact]
+        public void AvatarBlendsBetweenAnimationsOfEveryKind()
+        {
+            var avatar = new Avatar(OnlineGamers()[0].PlayerIndex, true);
+            var skinned = new Model(TestHost.Device, new List<ModelBone>(), new List<ModelMesh>());
+            skinned.Tag = new SkinningData(new Dictionary<string, AnimationClip> { { "Idle", new AnimationClip(TimeSpan.FromSeconds(1), new List<Keyframe>()) } },
+                new List<Matrix> { Matrix.Identity });
+
+            // a blend stopped half way holds
+            avatar.StartAnimation(AvatarGenderNeutralAnimationPreset.Wave, true, false);
+            avatar.StartAnimation(AvatarGenderNeutralAnimationPreset.Clap, true, 0, true);
+            avatar.StopAnimation();
+            avatar.Update();
+            // a skinned model's animation starts during a blend
+            avatar.StartAnimation(skinned, "Idle", true);
+            avatar.Update();
+            // and blends out into a preset
+            avatar.StartAnimation(AvatarGenderNeutralAnimationPreset.Wave, true, 0, true);
+            avatar.Update();
+
+            Assert.Equal(AvatarAnimationPreset.Wave, avatar.CurrentAnimationPreset);
             Assert.Equal(71, avatar.Bones.Count);
             avatar.Dispose();
         }

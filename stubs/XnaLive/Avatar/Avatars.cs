@@ -19,7 +19,8 @@ namespace Microsoft.Xna.Framework.GamerServices
     {
         Celebrate, Clap, Wave, Stand0, Stand1, Stand2, Stand3, Stand4, Stand5, Stand6, Stand7,
         MaleAngry, FemaleAngry, MaleIdleCheckHand, FemaleIdleCheckNails, MaleConfused, FemaleConfused, MaleCry, FemaleCry,
-        MaleLaugh, FemaleLaugh, MaleIdleLookAround, MaleIdleShiftWeight, MaleSurprised, FemaleShocked, MaleYawn, FemaleYawn
+        MaleLaugh, FemaleLaugh, MaleIdleLookAround, FemaleIdleLookAround, MaleIdleShiftWeight, FemaleIdleShiftWeight,
+        MaleSurprised, FemaleShocked, MaleYawn, FemaleYawn
     }
 
     /// <summary>

@@ -32,7 +32,7 @@ namespace Microsoft.Xna.Framework.GamerServices
     /// <summary>
     /// A profile's public data; its picture is a blank placeholder.
     /// </summary>
-    public class GamerProfile
+    public class GamerProfile : IDisposable
     {
         static readonly byte[] blankPicture = Convert.FromBase64String(
             "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAAC0lEQVR4nGP4DwQACfsD/fteaysAAAAASUVORK5CYII=");
@@ -40,6 +40,10 @@ namespace Microsoft.Xna.Framework.GamerServices
         public Stream GetGamerPicture()
         {
             return new MemoryStream(blankPicture, false);
+        }
+
+        public void Dispose()
+        {
         }
     }
 

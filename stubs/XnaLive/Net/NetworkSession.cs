@@ -363,7 +363,7 @@ namespace Microsoft.Xna.Framework.Net
     {
         public bool IsAvailable { get { return true; } }
 
-        public TimeSpan MinimumRoundtripTime { get { return TimeSpan.Zero; } }
+        public TimeSpan AverageRoundtripTime { get { return TimeSpan.Zero; } }
     }
 
     public sealed class AvailableNetworkSessionCollection : ReadOnlyCollection<AvailableNetworkSession>

@@ -457,6 +457,7 @@ namespace Quasar.GameUtils.XBLIG.Avatar
         float animationSpeed = 1f;
         AvatarExpression expression;
         Matrix[] bones = new Matrix[71];
+        Matrix[] bones2 = new Matrix[71];
         Quasar.Global.Vertex.VertexPositionColor[] vertices = new Quasar.Global.Vertex.VertexPositionColor[142];
         List<Matrix> matrices = new List<Matrix>();
         AvatarRenderer Renderer;
@@ -537,14 +538,14 @@ namespace Quasar.GameUtils.XBLIG.Avatar
                     if (isMale)
                         pr = AvatarAnimationPreset.MaleIdleLookAround;
                     else
-                        pr = AvatarAnimationPreset.MaleIdleLookAround;
+                        pr = AvatarAnimationPreset.FemaleIdleLookAround;
                     break;
 
                 case AvatarGenderNeutralAnimationPreset.ShiftWeight:
                     if (isMale)
                         pr = AvatarAnimationPreset.MaleIdleShiftWeight;
                     else
-                        pr = AvatarAnimationPreset.MaleIdleShiftWeight;
+                        pr = AvatarAnimationPreset.FemaleIdleShiftWeight;
                     break;
 
                 case AvatarGenderNeutralAnimationPreset.Stand0:
@@ -646,7 +647,7 @@ namespace Quasar.GameUtils.XBLIG.Avatar
                     break;
 
                 case AnimationType.SkinnedModel:
-
+                    bones.CopyTo(bones2, 0);
                     break;
 
                 case AnimationType.Collada:
@@ -679,6 +680,7 @@ namespace Quasar.GameUtils.XBLIG.Avatar
         {
             currentSkinnedModel = skinnedModel;
             currentAnimationType = AnimationType.SkinnedModel;
+            isBlending = false;
 
             // Look up the skinning data.
             SkinningData skinningData = skinnedModel.Tag as SkinningData;
@@ -777,7 +779,7 @@ namespace Quasar.GameUtils.XBLIG.Avatar
         {
             SetDescription(desc, isRandom);
             Renderer = new AvatarRenderer(desc, false);
-            isAnimating = false;
+            ResetAnimation();
 
             materials.Add(new Material());
             shader = Quasar.Shaders.ShaderManager.Shaders["VertexColor"];
@@ -785,6 +787,9 @@ namespace Quasar.GameUtils.XBLIG.Avatar
 
         private void SetDescription(AvatarDescription desc, bool isRandom)
         {
+            if (Renderer != null)
+                Renderer.Dispose();
+
             if (descriptionIsRandom && description != null)
                 AvatarDescriptionManager.InsertDescription(description);
 
@@ -919,8 +924,12 @@ namespace Quasar.GameUtils.XBLIG.Avatar
                                 blendMatrices = animation2.BoneTransforms;
                                 break;
 
+                            case AnimationType.SkinnedModel:
+                                blendMatrices = bones2;
+                                break;
+
                             case AnimationType.Collada:
-                                if (updateAnimation) currentColladaAnimation2.Update(time, IsLoopingAnimation);
+                                if (updateAnimation) currentColladaAnimation2.Update(time, isLoopingAnimation2);
                                 updatedBones = false;
                                 blendMatrices = currentColladaAnimation2.BoneTransforms;
                                 break;
@@ -930,7 +939,7 @@ namespace Quasar.GameUtils.XBLIG.Avatar
 
                 IList<Matrix> boneMaterices = null;
 
-                if (isAnimating)
+                if (isAnimating || isBlending)
                 {
                     switch (currentAnimationType)
                     {

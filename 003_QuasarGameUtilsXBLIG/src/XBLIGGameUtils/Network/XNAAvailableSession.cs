@@ -21,7 +21,7 @@ namespace Quasar.GameUtils.XBLIG.Network
         public int OpenPrivateGamerSlots { get { return session.OpenPrivateGamerSlots; } }
         public int OpenPublicGamerSlots { get { return session.OpenPublicGamerSlots; } }
         public ISessionProperties SessionProperties { get { return properties; } }
-        public int AverageRoundtripTime { get { return session.QualityOfService.IsAvailable ? (int)session.QualityOfService.MinimumRoundtripTime.TotalMilliseconds : -1; } }
+        public int AverageRoundtripTime { get { return session.QualityOfService.IsAvailable ? (int)session.QualityOfService.AverageRoundtripTime.TotalMilliseconds : -1; } }
         public bool IsAverageRoundtripTimeAvailable { get { return session.QualityOfService.IsAvailable; } }
     }
 }

@@ -1,3 +1,4 @@
+using System.IO;
 using Quasar.GameUtils.Game;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
@@ -17,7 +18,9 @@ namespace Quasar.GameUtils.XBLIG.Game
 
         public Texture2D GetTexture()
         {
-            return Texture2D.FromStream(Global.Engine.Device, gamer.GetProfile().GetGamerPicture());
+            using (GamerProfile profile = gamer.GetProfile())
+            using (Stream picture = profile.GetGamerPicture())
+                return Texture2D.FromStream(Global.Engine.Device, picture);
         }
 
         #region IGamer Members

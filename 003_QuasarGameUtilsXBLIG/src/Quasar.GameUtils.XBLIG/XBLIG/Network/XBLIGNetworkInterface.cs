@@ -84,7 +84,8 @@ namespace Quasar.GameUtils.XBLIG.Network
         event Action<object, InviteAcceptedArgs> inviteAccepted;
         public override void RegisterInviteAccepted(Action<object, InviteAcceptedArgs> eventHandler)
         {
-            NetworkSession.InviteAccepted += new EventHandler<InviteAcceptedEventArgs>(NetworkSession_InviteAccepted);
+            if (inviteAccepted == null)
+                NetworkSession.InviteAccepted += new EventHandler<InviteAcceptedEventArgs>(NetworkSession_InviteAccepted);
             inviteAccepted += eventHandler;
         }
 

@@ -132,6 +132,11 @@ namespace Quasar.GameUtils.Storage
         {
             IAsyncResult selected = StorageDevice.BeginShowSelector(PlayerIndex.One, null, null);
             StorageDevice device = StorageDevice.EndShowSelector(selected);
+            if (device == null)
+            {
+                job(null, parameters);
+                return;
+            }
             IAsyncResult result = device.BeginOpenContainer(GameContainerName ?? "Game", null, null);
             using (StorageContainer container = device.EndOpenContainer(result))
             {

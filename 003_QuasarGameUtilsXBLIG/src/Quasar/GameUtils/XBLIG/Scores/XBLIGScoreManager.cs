@@ -113,11 +113,11 @@ namespace Quasar.GameUtils.XBLIG.Scores
                 {
                     if (isCreate)
                     {
-                        NetworkSession.EndCreate(async);
+                        NetworkSession.EndCreate(async).Dispose();
                     }
                     else if (isJoin)
                     {
-                        NetworkSession.EndJoin(async);
+                        NetworkSession.EndJoin(async).Dispose();
                     }
                     else
                     {
