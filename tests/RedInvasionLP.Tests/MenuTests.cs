@@ -1,9 +1,12 @@
 using System.IO;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Quasar.GameUtils.Game;
 using Quasar.GameUtils.Sections;
 using Quasar.GUI;
+using Quasar.GUI.Controls.GroupControls;
+using Quasar.GUI.Elements;
 using Quasar.Language;
 using RedInvasionLP.Sections;
 using Xunit;
@@ -59,6 +62,36 @@ namespace RedInvasionLP.Tests
 
             driver.Press(Keys.Up, Keys.Enter, Keys.Enter, Keys.Enter);
             Assert.True(driver.Game.Finished);
+        }
+
+        [Fact]
+        public void DialogsCancelAndGroupsOfTheMenuKeepTheirRules()
+        {
+            var driver = new GameDriver();
+            var layout = LayoutOf(driver);
+            var group = layout.Controls.OfType<Group>().First();
+
+            // a dialog with one answer gives it to A as to B
+            DialogResult? answer = null;
+            layout.ShowDialog("", "", DialogOptions.Cancel, (result, who) => answer = result);
+            driver.Press(Keys.Enter);
+            Assert.Equal(DialogResult.Cancel, answer);
+
+            // the handler that handles a cancel is the last one asked
+            bool asked = false;
+            layout.OnCancel += (l, who) => asked = true;
+            driver.Press(Keys.Escape);
+            Assert.NotNull(layout.Dialog);
+            Assert.False(asked);
+
+            // a looping selector with no options stays put
+            var selector = new Selector(layout, group, "Empty", "Empty", true);
+            selector.Move(1, PlayerIndex.One);
+            Assert.Equal(-1, selector.CurrentOption);
+
+            // the column starts at the group's position
+            var row = new GroupNode(group).Children[0];
+            Assert.Equal(group.Configuration.Position.Y - group.Controls[0].Size.Y, row.Transform.Translation.Y, 3);
         }
 
         [Fact]

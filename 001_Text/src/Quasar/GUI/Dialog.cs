@@ -56,9 +56,9 @@ namespace Quasar.GUI
         {
             PlayerIndex who;
             bool yes = (Options & DialogOptions.Yes) != 0;
-            if (InputManager.MenuPressed(out who, Buttons.A, Buttons.Start))
+            if (InputManager.MenuPressed(out who, Buttons.A, Buttons.Start) && (yes || (Options & DialogOptions.Accept) != 0))
                 Answer(yes ? DialogResult.Yes : DialogResult.Accept, who);
-            else if (InputManager.MenuPressed(out who, Buttons.B, Buttons.Back))
+            else if (InputManager.MenuPressed(out who, Buttons.B, Buttons.Back, Buttons.A, Buttons.Start))
             {
                 if ((Options & DialogOptions.No) != 0)
                     Answer(DialogResult.No, who);

@@ -145,11 +145,13 @@ namespace Quasar.GUI
                 ActiveControl.Update();
         }
 
-        internal void Cancel(PlayerIndex who)
+        internal bool Cancel(PlayerIndex who)
         {
+            bool handled = false;
             if (OnCancel != null)
                 foreach (Func<Layout, PlayerIndex, bool> handler in OnCancel.GetInvocationList())
-                    handler(this, who);
+                    handled = handled || handler(this, who);
+            return handled;
         }
 
         public virtual void Dispose()

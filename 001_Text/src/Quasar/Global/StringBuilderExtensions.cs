@@ -45,6 +45,8 @@ namespace Quasar.Global
         {
             if (options == AppendNumberOptions.RoundAppend)
                 number = (float)Math.Round(number);
+            else if (options == AppendNumberOptions.PositiveSign && number > 0)
+                builder.Append('+');
             return builder.Append(number.ToString(new string('0', Math.Max(digits, 1)) + ".##", CultureInfo.InvariantCulture));
         }
     }

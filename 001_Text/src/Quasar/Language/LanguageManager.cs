@@ -18,12 +18,13 @@ namespace Quasar.Language
             {
                 if (texts == null)
                 {
-                    texts = new Dictionary<string, string>();
+                    Dictionary<string, string> loaded = new Dictionary<string, string>();
                     XDocument xd = XDocument.Parse(Engine.ContentManager.Load<XmlSource>("Texts/English").XmlCode);
                     foreach (XElement xe in xd.Root.Elements("Text"))
                     {
-                        texts[xe.GetAttribute("key")] = xe.Value;
+                        loaded[xe.GetAttribute("key")] = xe.Value;
                     }
+                    texts = loaded;
                 }
                 return texts;
             }

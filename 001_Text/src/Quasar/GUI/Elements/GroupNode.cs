@@ -50,7 +50,7 @@ namespace Quasar.GUI.Elements
                     addChild(row);
                 }
                 Vector2 size = control.Size;
-                row.Transform.Translation = new Vector3(configuration.Position.X + size.X * 0.5f, y - size.Y * 0.5f, 0);
+                row.Transform.Translation = new Vector3(configuration.Position.X + size.X * 0.5f, y - size.Y, 0);
                 y -= size.Y + configuration.Margin;
             }
         }

@@ -91,7 +91,7 @@ namespace Quasar.GUI.Controls.GroupControls
                 bool handled = false;
                 if (OnCancel != null)
                     foreach (Func<Group, PlayerIndex, bool> handler in OnCancel.GetInvocationList())
-                        handled |= handler(this, who);
+                        handled = handled || handler(this, who);
                 if (!handled)
                     Layout.Cancel(who);
             }

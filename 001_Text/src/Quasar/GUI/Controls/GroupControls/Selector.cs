@@ -51,7 +51,7 @@ namespace Quasar.GUI.Controls.GroupControls
         public override void Move(int direction, PlayerIndex whoPressed)
         {
             int next = currentIndex + direction;
-            if (Loop)
+            if (Loop && options.Count > 0)
                 next = (next + options.Count) % options.Count;
             if (next < 0 || next >= options.Count || next == currentIndex)
                 return;
