@@ -382,7 +382,7 @@ namespace RedInvasionLP.Scenes
                     PlayOneShot(gatlingTurretSound, obj.Position);
                     break;
                 case Turret.TurretTypes.Artillery:
-                    PlayOneShot(antiAirTurretSound, obj.Position);
+                    PlayOneShot(artilleryTurretSound, obj.Position);
                     break;
                 case Turret.TurretTypes.Standard:
                     PlayOneShot(standardTurretSound, obj.Position);
@@ -666,6 +666,9 @@ namespace RedInvasionLP.Scenes
 
             if (FreeSound(explosionSound))
                 explosionSound = null;
+
+            if (FreeSound(enemyReachedBaseSound))
+                enemyReachedBaseSound = null;
 
             if (FreeSound(hitSound))
                 hitSound = null;

@@ -31,6 +31,8 @@ namespace RedInvasionLP.Items.Game
                 selectTargetVoice.Dispose();
                 selectTargetVoice = null;
             }
+
+            base.Dispose();
         }
 
         public PlayerItem(Stage stage)

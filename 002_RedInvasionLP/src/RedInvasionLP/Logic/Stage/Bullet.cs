@@ -49,6 +49,7 @@ namespace RedInvasionLP.Logic.Stage
             }
             else
             {
+                targetPosition = target.Position;
                 speed = GameMath.VectorSetLength(target.Position - position, parent.BulletSpeed);
                 timeToHit = (target.Position - position).Length() / parent.BulletSpeed;
             }

@@ -148,16 +148,16 @@ namespace RedInvasionLP.Logic.Stage
             }
 
             
-            if (pendingSpawns.Count > 0)
+            for (int i = pendingSpawns.Count; i > 0; i--)
             {              
-                EnemySpawnInfo esi = pendingSpawns.Peek();
+                EnemySpawnInfo esi = pendingSpawns.Dequeue();
                 if (esi.SpawnTime <= stage.Timer.TotalTime)
                 {
                     Vector2 pos = levelDefinition.Map.SpawnPoints[esi.SpawnPointIndex].Position * 10f;
                     stage.SpawnEnemy(pos, ref esi.SpawnData);
-
-                    pendingSpawns.Dequeue();
                 }
+                else
+                    pendingSpawns.Enqueue(esi);
             }
            
         }

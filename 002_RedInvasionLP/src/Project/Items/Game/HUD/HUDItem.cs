@@ -107,7 +107,7 @@ namespace RedInvasionLP.Items.Game.HUD {
           turretDetailsItem.SetTurret(turret);
       }
       else {
-        usePackageTooltip.Visible = buildTooltip.Visible = turretDetailsItem.Visible = false;
+        usePackageTooltip.Visible = buildTooltip.Visible = pickupPackageTooltip.Visible = turretDetailsItem.Visible = false;
       }
 
       base.DoUpdate();
@@ -136,8 +136,7 @@ namespace RedInvasionLP.Items.Game.HUD {
               lowEnergyVoice.Start();
               lowEnergyMessage = false;
             }
-
-            if (stage.Timer.TotalTime - lastAttackTime > 5000 && stage.IsInPlayableState)
+            else if (stage.Timer.TotalTime - lastAttackTime > 5000 && stage.IsInPlayableState)
               baseUnderAttackVoice.Start();
             lastAttackTime = stage.Timer.TotalTime;
 

@@ -140,7 +140,7 @@ namespace RedInvasionLP.Logic.Stage
                 !GameMath.Between(0, definition.Size.Y - 1, next.Y))
                 return;
 
-            if (!pathData[next.X, next.Y].IsEmpty)
+            if (!pathData[next.X, next.Y].IsEmpty && pathData[next.X, next.Y].DistanceToBase <= distanceToBase)
                 return;
 
             if (definition.Contents[next.X, next.Y] != MapDefinition.TileContents.Walkable)

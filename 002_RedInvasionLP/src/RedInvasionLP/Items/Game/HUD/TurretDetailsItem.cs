@@ -150,9 +150,9 @@ namespace RedInvasionLP.Items.Game.HUD
             switch (turret.TurretType)
             {
                 case Turret.TurretTypes.AntiAir:
-                    this.turretSkillName.StringBuilder.AppendLine("DAMAGE");
-                    this.turretSkillName.StringBuilder.AppendLine("RANGE");
-                    this.turretSkillName.StringBuilder.AppendLine("SPLASH");
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("DAMAGE"));
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("RANGE"));
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("SPLASH"));
 
                     this.turretSkillValue.StringBuilder.AppendNumber(turretAttr.Damage);
                     this.turretSkillValue.StringBuilder.AppendLine();
@@ -176,9 +176,9 @@ namespace RedInvasionLP.Items.Game.HUD
                     break;
 
                 case Turret.TurretTypes.Flak:
-                    this.turretSkillName.StringBuilder.AppendLine("DAMAGE");
-                    this.turretSkillName.StringBuilder.AppendLine("RANGE");
-                    this.turretSkillName.StringBuilder.AppendLine("CRITICAL");
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("DAMAGE"));
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("RANGE"));
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("CRITICAL"));
 
                     this.turretSkillValue.StringBuilder.AppendNumber(turretAttr.Damage);
                     this.turretSkillValue.StringBuilder.AppendLine();
@@ -203,9 +203,9 @@ namespace RedInvasionLP.Items.Game.HUD
                     }
                     break;
                 case Turret.TurretTypes.Standard:
-                    this.turretSkillName.StringBuilder.AppendLine("DAMAGE");
-                    this.turretSkillName.StringBuilder.AppendLine("RANGE");
-                    this.turretSkillName.StringBuilder.AppendLine("CRITICAL");
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("DAMAGE"));
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("RANGE"));
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("CRITICAL"));
 
                     this.turretSkillValue.StringBuilder.AppendNumber(turretAttr.Damage);
                     this.turretSkillValue.StringBuilder.AppendLine();
@@ -230,9 +230,9 @@ namespace RedInvasionLP.Items.Game.HUD
                     }
                     break;
                 case Turret.TurretTypes.Artillery:
-                    this.turretSkillName.StringBuilder.AppendLine("DAMAGE");
-                    this.turretSkillName.StringBuilder.AppendLine("RANGE");
-                    this.turretSkillName.StringBuilder.AppendLine("SPLASH");
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("DAMAGE"));
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("RANGE"));
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("SPLASH"));
 
                     this.turretSkillValue.StringBuilder.AppendNumber(turretAttr.Damage);
                     this.turretSkillValue.StringBuilder.AppendLine();
@@ -255,16 +255,15 @@ namespace RedInvasionLP.Items.Game.HUD
                     }
                     break;
                 case Turret.TurretTypes.Cannon:
-                    this.turretSkillName.StringBuilder.AppendLine("DAMAGE");
-                    this.turretSkillName.StringBuilder.AppendLine("RANGE");
-                    this.turretSkillName.StringBuilder.AppendLine("SPLASH");
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("DAMAGE"));
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("RANGE"));
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("SPLASH"));
 
                     this.turretSkillValue.StringBuilder.AppendNumber(turretAttr.Damage);
                     this.turretSkillValue.StringBuilder.AppendLine();
                     this.turretSkillValue.StringBuilder.AppendNumber(turretAttr.Range);
                     this.turretSkillValue.StringBuilder.AppendLine();
                     this.turretSkillValue.StringBuilder.AppendNumber(turretAttr.SplashRange);
-                    this.turretSkillValue.StringBuilder.Append('%');
                     this.turretSkillValue.StringBuilder.AppendLine();
 
                     if (turret.CanApplyUpgrades)
@@ -277,14 +276,13 @@ namespace RedInvasionLP.Items.Game.HUD
                         this.turretSkillUpdatedValue.StringBuilder.AppendLine();
                         this.turretSkillUpdatedValue.StringBuilder.Append("> ");
                         this.turretSkillUpdatedValue.StringBuilder.AppendNumber(nextTurretAttr.SplashRange);
-                        this.turretSkillUpdatedValue.StringBuilder.Append('%');
                         this.turretSkillUpdatedValue.StringBuilder.AppendLine();
                     }
                     break;
                 case Turret.TurretTypes.Bazooka:
-                    this.turretSkillName.StringBuilder.AppendLine("DAMAGE");
-                    this.turretSkillName.StringBuilder.AppendLine("RANGE");
-                    this.turretSkillName.StringBuilder.AppendLine("CRITICAL");
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("DAMAGE"));
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("RANGE"));
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("CRITICAL"));
 
                     this.turretSkillValue.StringBuilder.AppendNumber(turretAttr.Damage);
                     this.turretSkillValue.StringBuilder.AppendLine();
@@ -309,26 +307,26 @@ namespace RedInvasionLP.Items.Game.HUD
                     }
                     break;
                 case Turret.TurretTypes.Energy:
-                    this.turretSkillName.StringBuilder.AppendLine("RANGE");
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("RANGE"));
                     this.turretSkillValue.StringBuilder.AppendNumber(turretAttr.Range);
                     this.turretSkillValue.StringBuilder.AppendLine();
                     break;
                 case Turret.TurretTypes.Radar:
-                    this.turretSkillName.StringBuilder.AppendLine("RANGE");
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("RANGE"));
                     this.turretSkillValue.StringBuilder.AppendNumber(turretAttr.Range);
                     this.turretSkillValue.StringBuilder.AppendLine();
                     break;
                 case Turret.TurretTypes.Amplifier:
-                    this.turretSkillName.StringBuilder.AppendLine("POWER");
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("POWER"));
                     this.turretSkillValue.StringBuilder.Append("+");
                     this.turretSkillValue.StringBuilder.AppendNumber(25f);
                     this.turretSkillValue.StringBuilder.Append("%");
                     this.turretSkillValue.StringBuilder.AppendLine();
                     break;
                 case Turret.TurretTypes.Freeze:
-                    this.turretSkillName.StringBuilder.AppendLine("POWER");
-                    this.turretSkillName.StringBuilder.AppendLine("RANGE");
-                    this.turretSkillName.StringBuilder.AppendLine("REFRESH");
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("POWER"));
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("RANGE"));
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("REFRESH"));
 
                     this.turretSkillValue.StringBuilder.AppendNumber(turretAttr.Damage);
                     this.turretSkillValue.StringBuilder.AppendLine();
@@ -351,9 +349,9 @@ namespace RedInvasionLP.Items.Game.HUD
                     }
                     break;
                 case Turret.TurretTypes.Gatling:
-                    this.turretSkillName.StringBuilder.AppendLine("DAMAGE");
-                    this.turretSkillName.StringBuilder.AppendLine("RANGE");
-                    this.turretSkillName.StringBuilder.AppendLine("CRITICAL");
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("DAMAGE"));
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("RANGE"));
+                    this.turretSkillName.StringBuilder.AppendLine(LanguageExtender.Translate("CRITICAL"));
 
                     this.turretSkillValue.StringBuilder.AppendNumber(turretAttr.Damage);
                     this.turretSkillValue.StringBuilder.AppendLine();

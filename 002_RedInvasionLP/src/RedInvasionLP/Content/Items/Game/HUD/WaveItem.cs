@@ -132,7 +132,7 @@ namespace RedInvasionLP.Items.Game.HUD
                     if (time > 0)
                     {
                         var timeMin = System.Math.Min(time / 60, 9);
-                        time -= timeMin * 60;
+                        time = System.Math.Min(time - timeMin * 60, 59);
 
                         timerText.StringBuilder.AppendNumber(timeMin);
                         timerText.StringBuilder.Append(':');
