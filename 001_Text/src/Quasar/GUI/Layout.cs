@@ -147,11 +147,11 @@ namespace Quasar.GUI
 
         internal bool Cancel(PlayerIndex who)
         {
-            bool handled = false;
             if (OnCancel != null)
                 foreach (Func<Layout, PlayerIndex, bool> handler in OnCancel.GetInvocationList())
-                    handled = handled || handler(this, who);
-            return handled;
+                    if (handler(this, who))
+                        return true;
+            return false;
         }
 
         public virtual void Dispose()
