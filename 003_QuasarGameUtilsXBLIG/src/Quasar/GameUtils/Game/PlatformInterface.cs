@@ -49,7 +49,7 @@ namespace Quasar.GameUtils.Game
 
         #region Platform
 
-        public abstract void ShowSignIn(int PaneCount, bool onlineOnly);
+        public abstract void ShowSignIn(int paneCount, bool onlineOnly);
 
         public abstract void ShowGamerCard(PlayerIndex who, IGamer gamer);
 

@@ -7,13 +7,13 @@ namespace Quasar.GameUtils.XBLIG
 {
     public static class XBLIGUtils
     {
-        public static bool IsSignedInToLive(PlayerIndex i)
+        public static bool IsSignedInToLive(PlayerIndex playerIndex)
         {
-            XBLIGSignedInGamer xg = GameUtils.Game.PlatformInterface.Instance.GetGamer(i) as XBLIGSignedInGamer;
-            if (xg == null)
+            XBLIGSignedInGamer gamer = GameUtils.Game.PlatformInterface.Instance.GetGamer(playerIndex) as XBLIGSignedInGamer;
+            if (gamer == null)
                 return false;
 
-            return xg.IsSignedInToService;
+            return gamer.IsSignedInToService;
         }
 
         public static bool SendToFriends(PlayerIndex pi, string message)

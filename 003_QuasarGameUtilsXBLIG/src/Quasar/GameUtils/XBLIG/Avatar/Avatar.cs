@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
-using E = Microsoft.Xna.Framework.GamerServices;
 using Quasar.Meshes.SkinnedBodies;
 using Quasar.ContentPipeline;
 
@@ -456,9 +455,9 @@ namespace Quasar.GameUtils.XBLIG.Avatar
         AvatarAnimation animation2;
         float animationSpeed = 1f;
         AvatarExpression expression;
-        Matrix[] bones = new Matrix[71];
-        Matrix[] bones2 = new Matrix[71];
-        Quasar.Global.Vertex.VertexPositionColor[] vertices = new Quasar.Global.Vertex.VertexPositionColor[142];
+        Matrix[] bones = new Matrix[AvatarColladaAnimation.BoneCount];
+        Matrix[] bones2 = new Matrix[AvatarColladaAnimation.BoneCount];
+        Quasar.Global.Vertex.VertexPositionColor[] vertices = new Quasar.Global.Vertex.VertexPositionColor[AvatarColladaAnimation.BoneCount * 2];
         List<Matrix> matrices = new List<Matrix>();
         AvatarRenderer Renderer;
         bool updatedBones;
@@ -733,7 +732,7 @@ namespace Quasar.GameUtils.XBLIG.Avatar
 
         #endregion
 
-        #region Constructos..Initialize
+        #region Constructors..Initialize
 
         public AvatarExpression Expression
         {
@@ -910,7 +909,7 @@ namespace Quasar.GameUtils.XBLIG.Avatar
 
                 if (isBlending)
                 {
-                    lerpValue = (float)((Timer.TotalTime - blendStart)) / (float)blendTime;
+                    lerpValue = (float)(Timer.TotalTime - blendStart) / blendTime;
 
                     if (lerpValue >= 1f)
                         isBlending = false;
@@ -937,7 +936,7 @@ namespace Quasar.GameUtils.XBLIG.Avatar
                     }
                 }
 
-                IList<Matrix> boneMaterices = null;
+                IList<Matrix> boneMatrices = null;
 
                 if (isAnimating || isBlending)
                 {
@@ -946,7 +945,7 @@ namespace Quasar.GameUtils.XBLIG.Avatar
                         case AnimationType.BuiltIn:
                             if (updateAnimation)
                                 animation.Update(time, IsLoopingAnimation);
-                            boneMaterices = animation.BoneTransforms;
+                            boneMatrices = animation.BoneTransforms;
                             break;
 
                         case AnimationType.SkinnedModel:
@@ -958,7 +957,7 @@ namespace Quasar.GameUtils.XBLIG.Avatar
                         case AnimationType.Collada:
                             if (updateAnimation)
                                 currentColladaAnimation.Update(time, IsLoopingAnimation);
-                            boneMaterices = currentColladaAnimation.BoneTransforms;
+                            boneMatrices = currentColladaAnimation.BoneTransforms;
                             updatedBones = false;
                             break;
                     }
@@ -966,15 +965,15 @@ namespace Quasar.GameUtils.XBLIG.Avatar
 
                 if (isBlending)
                 {
-                    for (int i = 0; i < 71; i++)
+                    for (int i = 0; i < AvatarColladaAnimation.BoneCount; i++)
                     {
                         Quaternion r1 = Quaternion.CreateFromRotationMatrix(blendMatrices[i]);
-                        Quaternion r2 = Quaternion.CreateFromRotationMatrix(boneMaterices[i]);
+                        Quaternion r2 = Quaternion.CreateFromRotationMatrix(boneMatrices[i]);
                         Quaternion r;
                         Quaternion.Slerp(ref r1, ref r2, lerpValue, out r);
 
                         Vector3 vt1 = blendMatrices[i].Translation;
-                        Vector3 vt2 = boneMaterices[i].Translation;
+                        Vector3 vt2 = boneMatrices[i].Translation;
                         Vector3 vt;
 
                         Vector3.Lerp(ref vt1, ref vt2, lerpValue, out vt);

@@ -22,7 +22,7 @@ namespace Quasar.GameUtils.XBLIG.Game
         /// <summary>
         /// Initializes the XBLIG platform interface and adds the gamer services component to the game.
         /// </summary>
-        public static new void Init(XNAGame game)
+        public static void Init(XNAGame game)
         {
             if (instance == null)
             {
@@ -31,13 +31,13 @@ namespace Quasar.GameUtils.XBLIG.Game
             }
         }
 
-        public override void ShowSignIn(int PaneCount, bool onlineOnly)
+        public override void ShowSignIn(int paneCount, bool onlineOnly)
         {
             if (!Guide.IsVisible)
             {
                 try
                 {
-                    Guide.ShowSignIn(PaneCount, onlineOnly);
+                    Guide.ShowSignIn(paneCount, onlineOnly);
                 }
                 catch (Exception) { }
             }

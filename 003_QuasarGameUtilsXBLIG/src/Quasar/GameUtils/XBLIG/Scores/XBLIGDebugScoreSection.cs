@@ -138,14 +138,14 @@ namespace Quasar.GameUtils.XBLIG.Scores
                 sb.AppendNumber(scoreManager.PendingRemoveScores.Count);
                 sb.AppendLine();
                 sb.Append("Aggregate scores: ");
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < (int)ScorePeriod.COUNT_; i++)
                 {
                     sb.AppendNumber(scoreManager.AggregateHighscores((ScorePeriod) i).Count);
                     sb.Append(",");
                 }
                 sb.AppendLine();
                 sb.Append("Local aggregate scores: ");
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < (int)ScorePeriod.COUNT_; i++)
                 {
                     sb.AppendNumber(scoreManager.LocalAggregateHighscores((ScorePeriod)i).Count);
                     sb.Append(",");

@@ -135,7 +135,7 @@ namespace Quasar.GameUtils.XBLIG.Scores
             {
                 try
                 {
-                    session__SessionEnded(null, null);
+                    session_SessionEnded(null, null);
                 }
                 catch (Exception) { }
                 session = null;
@@ -199,7 +199,7 @@ namespace Quasar.GameUtils.XBLIG.Scores
                 }
                 catch (Exception)
                 {
-                    session__SessionEnded(null, null);
+                    session_SessionEnded(null, null);
                 }
             }
         }
@@ -247,7 +247,7 @@ namespace Quasar.GameUtils.XBLIG.Scores
                     }
                     toSend.Add(session.Host, toSendT);
 
-                    session.SessionEnded += session__SessionEnded;
+                    session.SessionEnded += session_SessionEnded;
                     session.GamerJoined += session_Join_GamerJoined;
 
                     foreach (LocalNetworkGamer localGamer in session.LocalGamers)
@@ -266,24 +266,24 @@ namespace Quasar.GameUtils.XBLIG.Scores
                     session = NetworkSession.EndCreate(async);
                     async = null;
 
-                    session.GamerJoined += session__GamerJoined;
-                    session.GamerLeft += session__GamerLeft;
-                    session.SessionEnded += session__SessionEnded;
+                    session.GamerJoined += session_GamerJoined;
+                    session.GamerLeft += session_GamerLeft;
+                    session.SessionEnded += session_SessionEnded;
 
                     usersConnected = false;
                 }
                 else
                 {
                     backoffTime = BACKOFF_TIME;
-                    AvailableNetworkSessionCollection asav = NetworkSession.EndFind(async);
+                    AvailableNetworkSessionCollection availableSessions = NetworkSession.EndFind(async);
                     async = null;
 
-                    foreach (AvailableNetworkSession av in asav)
+                    foreach (AvailableNetworkSession availableSession in availableSessions)
                     {
-                        if (!previousHosts.ContainsKey(av.HostGamertag))
+                        if (!previousHosts.ContainsKey(availableSession.HostGamertag))
                         {
                             isJoin = true;
-                            async = NetworkSession.BeginJoin(av, null, null);
+                            async = NetworkSession.BeginJoin(availableSession, null, null);
                             backoffTime = 0;
                             break;
                         }
@@ -310,15 +310,15 @@ namespace Quasar.GameUtils.XBLIG.Scores
 
         private void UpdateLocalGamers()
         {
-            foreach (LocalNetworkGamer localGamers in session.LocalGamers)
+            foreach (LocalNetworkGamer localGamer in session.LocalGamers)
             {
                 NetworkGamer gamer = null;
-                bool b = false;
-                int num = 0;
-                while (localGamers.IsDataAvailable)
+                bool dataReceived = false;
+                int packetsRead = 0;
+                while (localGamer.IsDataAvailable)
                 {
-                    b = true;
-                    localGamers.ReceiveData(reader, out gamer);
+                    dataReceived = true;
+                    localGamer.ReceiveData(reader, out gamer);
 
                     byte version = reader.ReadByte();
 
@@ -351,14 +351,14 @@ namespace Quasar.GameUtils.XBLIG.Scores
 
                     //this is so we don't hold up the UI.  There will usually never
                     //be more than 5 available to read
-                    num++;
-                    if (num >= 20)
+                    packetsRead++;
+                    if (packetsRead >= 20)
                         break;
                 }
 
-                if (b)
+                if (dataReceived)
                 {
-                    NetworkGamer ng = session.FindGamerById(gamer.Id);
+                    session.FindGamerById(gamer.Id);
                 }
             }
         }
@@ -408,7 +408,7 @@ namespace Quasar.GameUtils.XBLIG.Scores
             }
             else if (timeToDisconnect)
             {
-                session__SessionEnded(null, null);
+                session_SessionEnded(null, null);
             }
         }
 
@@ -423,7 +423,7 @@ namespace Quasar.GameUtils.XBLIG.Scores
             }
         }
 
-        private void session__SessionEnded(object sender, NetworkSessionEndedEventArgs e)
+        private void session_SessionEnded(object sender, NetworkSessionEndedEventArgs e)
         {
             if (session != null)
             {
@@ -446,7 +446,7 @@ namespace Quasar.GameUtils.XBLIG.Scores
                 backoffTime = BACKOFF_TIME;
         }
 
-        private void session__GamerLeft(object sender, GamerLeftEventArgs e)
+        private void session_GamerLeft(object sender, GamerLeftEventArgs e)
         {
             if (toSend.ContainsKey(e.Gamer))
             {
@@ -457,7 +457,7 @@ namespace Quasar.GameUtils.XBLIG.Scores
             }
         }
 
-        private void session__GamerJoined(object sender, GamerJoinedEventArgs e)
+        private void session_GamerJoined(object sender, GamerJoinedEventArgs e)
         {
             if (!e.Gamer.IsLocal)
             {
