@@ -20,7 +20,7 @@ namespace RedInvasionLP
     class RedInvasionLPGame : BaseGame
     {
         public RedInvasionLPGame()
-            : base("RedInvasionLPSave", true)
+            : base(ContainerName, true)
         {
         }
 

@@ -92,7 +92,7 @@ namespace RedInvasionLP.Logic
             }
 
             if (spawnData.IsBoss)
-                speed *= CarePackageBombardmentDamagePercent;
+                speed *= 0.35f;
 
             return speed;
         }

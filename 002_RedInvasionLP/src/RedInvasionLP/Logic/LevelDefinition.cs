@@ -75,7 +75,7 @@ namespace RedInvasionLP.Logic
 
         private LevelDefinition()
         {
-            for (int a = 0; a < 11; a++)
+            for (int a = 0; a < (int)Turret.TurretTypes.Count; a++)
                 allowedTurrets[(Turret.TurretTypes)a] = false;
         }
 
@@ -99,7 +99,7 @@ namespace RedInvasionLP.Logic
             string allTurretStr = xe.GetParameter("AllowedTurrets", "All");
             if (allTurretStr == "All")
             {
-                for (int a = 0; a < 11; a++)
+                for (int a = 0; a < (int)Turret.TurretTypes.Count; a++)
                     ld.allowedTurrets[(Turret.TurretTypes)a] = true;
             }
             else

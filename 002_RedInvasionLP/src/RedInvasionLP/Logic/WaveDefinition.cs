@@ -123,10 +123,10 @@ namespace RedInvasionLP.Logic
 
 		public static CarePackageDefinition FromXml(XElement xe)
 		{
-			CarePackageDefinition wd = new CarePackageDefinition();
-			wd.time = xe.ParseIntAttribute("time");
-			wd.carePackageType = ParseCarePackageType(xe.GetAttribute("type"));
-			return wd;
+			CarePackageDefinition definition = new CarePackageDefinition();
+			definition.time = xe.ParseIntAttribute("time");
+			definition.carePackageType = ParseCarePackageType(xe.GetAttribute("type"));
+			return definition;
 		}
 
 		public static CarePackages ParseCarePackageType(string text)

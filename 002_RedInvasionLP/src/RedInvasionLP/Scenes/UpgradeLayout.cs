@@ -104,7 +104,7 @@ namespace RedInvasionLP.Scenes
         {
             this.appearWheelSound.Start();
             this.upgradeWheel.ClearOptions();
-            for (int i = 0; i < 11; i++)
+            for (int i = 0; i < (int)TurretTypes.Count; i++)
             {
                 if (this.stage.LevelDefinition.IsTurretAvailable((TurretTypes)i))
                 {

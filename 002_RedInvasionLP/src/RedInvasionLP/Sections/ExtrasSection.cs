@@ -16,7 +16,7 @@ namespace RedInvasionLP.Sections
     class ExtrasSection : GUISection
     {
         public ExtrasSection()
-            : base(14, new Layout("", LanguageManager.Texts["EXTRAS_TITLE"],ExtendedGameTemplate.Template))
+            : base(ExtendedGameState.Extras, new Layout("", LanguageManager.Texts["EXTRAS_TITLE"],ExtendedGameTemplate.Template))
         {
             Group menuGroup = new Group(Layout);
             menuGroup.SetId("MainMenuGroup");
@@ -58,7 +58,7 @@ namespace RedInvasionLP.Sections
 
         private void SettingsButtonClick(Button button, PlayerIndex whoPressed)
         {
-            BaseGame.Instance.NextGameSectionId = 13;
+            BaseGame.Instance.NextGameSectionId = ExtendedGameState.Settings;
         }
 
         public void AwardsButtonClick(Button button, PlayerIndex whoPressed)

@@ -24,7 +24,7 @@ namespace RedInvasionLP.Sections
         bool accepted;
 
         public LoadingSection()
-            : base(12, new Layout("", "", ExtendedGameTemplate.Template))
+            : base(ExtendedGameState.Loading, new Layout("", "", ExtendedGameTemplate.Template))
         {
             loader = new StageLoader(Layout);
             loader.NeedsUserConfirm = false;

@@ -32,7 +32,7 @@ namespace RedInvasionLP.Sections
 
         #region Constructor
         public MainMenuSection()
-            : base(0, new Layout("", Quasar.Language.LanguageManager.Texts["MAIN_MENU"],ExtendedGameTemplate.Template))
+            : base(ExtendedGameState.Main, new Layout("", Quasar.Language.LanguageManager.Texts["MAIN_MENU"],ExtendedGameTemplate.Template))
         {
             InputManager.ClearIndices();
 
@@ -119,7 +119,7 @@ namespace RedInvasionLP.Sections
         private void ExtrasButtonClick(Button button, PlayerIndex whoPressed)
         {
             InputManager.SetIndex(whoPressed);
-            (Engine.Game as BaseGame).NextGameSectionId = 14;
+            (Engine.Game as BaseGame).NextGameSectionId = ExtendedGameState.Extras;
         }
 
         private void OnExitDialog(DialogResult result, PlayerIndex whoPressed)

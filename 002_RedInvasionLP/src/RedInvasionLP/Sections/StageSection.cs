@@ -48,7 +48,7 @@ namespace RedInvasionLP.Sections
 
         BlurRenderProcess blurRenderProcess;
 
-        public StageSection(Stage stage) : base(11)
+        public StageSection(Stage stage) : base(ExtendedGameState.Playing)
         {
             StorageManager.Instance.SaveEnabled = false;
 
@@ -107,7 +107,7 @@ namespace RedInvasionLP.Sections
 
         private void Retry()
         {
-            BaseGame.Instance.NextGameSectionId = 12;
+            BaseGame.Instance.NextGameSectionId = ExtendedGameState.Loading;
         }
 
         private bool OnResume(Layout layout, PlayerIndex whoPressed)
@@ -242,7 +242,7 @@ namespace RedInvasionLP.Sections
                     break;
                 case HUDScene.EFinishAction.Retry:
                     {
-                        BaseGame.Instance.NextGameSectionId = 12;
+                        BaseGame.Instance.NextGameSectionId = ExtendedGameState.Loading;
                     }
                     break;
             }

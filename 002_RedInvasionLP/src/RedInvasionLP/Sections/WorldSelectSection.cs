@@ -18,7 +18,7 @@ namespace RedInvasionLP.Sections
     class WorldSelectSection : GUISection
     {
         public WorldSelectSection()
-            : base(22, new Layout("", LanguageManager.Texts["WORLDSELECT_TITLE"], ExtendedGameTemplate.Template))
+            : base(ExtendedGameState.WorldSelect, new Layout("", LanguageManager.Texts["WORLDSELECT_TITLE"], ExtendedGameTemplate.Template))
         {
             CampaignPersistentGameData campaignPersistentGameData = GameManager.PersistentData as CampaignPersistentGameData;
             WorldSelect control = new WorldSelect(Layout, campaignPersistentGameData.CampaignUnlockData);

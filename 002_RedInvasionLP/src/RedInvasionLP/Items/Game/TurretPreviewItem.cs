@@ -31,7 +31,7 @@ namespace RedInvasionLP.Items.Game
             baseMesh.Ambient = baseMesh.Diffuse * 0.3f;
             this.addMesh(baseMesh);
 
-            for (int a = 0; a < 11; a++)
+            for (int a = 0; a < (int)Turret.TurretTypes.Count; a++)
             {
                 Mesh m = new XMesh("Turrets/" + Turret.TurretTypeText((Turret.TurretTypes)a));
                 m.Texture = TextureManager.LoadTexture("Models/Turrets/" + Turret.TurretTypeText((Turret.TurretTypes)a) + "Tex", true);
