@@ -303,8 +303,8 @@ namespace RedInvasionLP.Logic.Stage
                                 switch (packageType)
                                 {
                                     case CarePackages.Money:
-                                        IncMoney(1500);
-                                        stage.ActionPerformed(CurrentCell, 1500);
+                                        IncMoney(GameGlobals.CarePackageMoneyAmount);
+                                        stage.ActionPerformed(CurrentCell, GameGlobals.CarePackageMoneyAmount);
                                         hasCarePackage = false;
                                         break;
                                     case CarePackages.SpyPlane:

@@ -359,12 +359,12 @@ namespace RedInvasionLP.Logic.Stage
         List<Enemy> tempEnemyList = new List<Enemy>();
         public void CallBombardment(Int2 cell)
         {
-            entityHash.GetNearEntities<Enemy>(tempEnemyList, cell * 10f, 25f);
+            entityHash.GetNearEntities<Enemy>(tempEnemyList, cell * GameGlobals.CellSize, GameGlobals.CarePackageBombardmentRadius);
             foreach (var enemy in tempEnemyList)
             {
                 if (!enemy.IsFlying)
                 {
-                    var damage = Math.Max(3000, (int)(0.35f * enemy.MaxHealth));
+                    var damage = Math.Max(GameGlobals.CarePackageBombardmentMinDamage, (int)(GameGlobals.CarePackageBombardmentDamagePercent * enemy.MaxHealth));
                     enemy.Damage(damage);
                 }
             }
@@ -386,7 +386,7 @@ namespace RedInvasionLP.Logic.Stage
 
         public void CallEMP(Int2 cell)
         {
-            entityHash.GetNearEntities<Enemy>(tempEnemyList, cell * 10f, 20f);
+            entityHash.GetNearEntities<Enemy>(tempEnemyList, cell * GameGlobals.CellSize, GameGlobals.CarePackageEMPRadius);
             foreach (var enemy in tempEnemyList)
             {
                 enemy.ApplyEMP();
@@ -401,8 +401,8 @@ namespace RedInvasionLP.Logic.Stage
         {
             foreach (var turret in turrets)
             {
-                var distance = Vector2.Distance(turret.Position, cell * 10f);
-                if (distance <= 13.75f)
+                var distance = Vector2.Distance(turret.Position, cell * GameGlobals.CellSize);
+                if (distance <= GameGlobals.CarePackageExperienceRadius)
                 {
                     turret.ApplyFreeUpgrade();
                 }
@@ -412,12 +412,12 @@ namespace RedInvasionLP.Logic.Stage
 
         void AirStrikeHit(Int2 cell)
         {
-            entityHash.GetNearEntities<Enemy>(tempEnemyList, cell * 10f, 15);
+            entityHash.GetNearEntities<Enemy>(tempEnemyList, cell * GameGlobals.CellSize, 15);
             foreach (var enemy in tempEnemyList)
             {
                 if (enemy.CurrentCell != cell ||
                     enemy.IsFlying) continue;
-                var damage = Math.Max(1250, (int)(0.2f * enemy.MaxHealth));
+                var damage = Math.Max(GameGlobals.CarePackageAirStrikeMinDamage, (int)(GameGlobals.CarePackageAirStrikeDamagePercent * enemy.MaxHealth));
                 enemy.Damage(damage);
             }
             tempEnemyList.Clear();
@@ -431,11 +431,11 @@ namespace RedInvasionLP.Logic.Stage
         long spyPlaneEndTime;
         public void CarePackageSpyPlane()
         {
-            spyPlaneEndTime = stageTimer.TotalTime + 30000;
+            spyPlaneEndTime = stageTimer.TotalTime + GameGlobals.CarePackageSpyPlaneDuration;
             foreach (var enemy in enemies)
             {
                 if (!enemy.IsStealth) continue;
-                enemy.Uncover(30000);
+                enemy.Uncover(GameGlobals.CarePackageSpyPlaneDuration);
             }
         }
 
@@ -572,11 +572,11 @@ namespace RedInvasionLP.Logic.Stage
         {            
             if (enemy.SpawnData.Behavior == Enemy.EnemyBehavior.Civilian)
             {
-                player.IncMoney(250);
+                player.IncMoney(GameGlobals.CivilianExtraMoney);
             }
             else
             {
-                player.LoseLives(enemy.IsBoss ? 4 : 1);
+                player.LoseLives(enemy.IsBoss ? GameGlobals.BossLives : 1);
                 if (OnEnemyReachedBase != null)
                 {
                     OnEnemyReachedBase(enemy);

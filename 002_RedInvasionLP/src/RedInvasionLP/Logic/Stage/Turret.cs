@@ -118,12 +118,12 @@ namespace RedInvasionLP.Logic.Stage
 
         public int GatherableResources
         {
-            get { return (availableResources / 100) * 100; }
+            get { return (availableResources / GameGlobals.SolarPlantGatherAmount) * GameGlobals.SolarPlantGatherAmount; }
         }
 
         public bool IsFilled
         {
-            get { return availableResources == 500; }
+            get { return availableResources == GameGlobals.SolarPlantMaxResources; }
         }
 
         public bool CanBeSold
@@ -174,7 +174,7 @@ namespace RedInvasionLP.Logic.Stage
             upgradeLevel = TurretUpgradeLevel.Stock;
             amplifierCount = 0;
             cellPosition = cell;
-            position = cellPosition * 10f;
+            position = cellPosition * GameGlobals.CellSize;
             xp = 0;
             level = 1;
 
@@ -239,7 +239,7 @@ namespace RedInvasionLP.Logic.Stage
                 }
                 RecalculateAttributes();
             }
-            else if (level < 6)
+            else if (level < GameGlobals.MaxTurretLevel)
             {
                 IncXp(XpToNextLevel - xp); // Level up.
                 upgradeLevel++;
@@ -278,7 +278,7 @@ namespace RedInvasionLP.Logic.Stage
         {
             get
             {
-                if (level < 6)
+                if (level < GameGlobals.MaxTurretLevel)
                 {
                     return GameGlobals.TurretLevelUpXp(level);
                 }
@@ -313,11 +313,11 @@ namespace RedInvasionLP.Logic.Stage
             switch (turretType)
             {
                 case TurretTypes.Energy:
-                    if (stage.Timer.TimeSince(lastResourceTime) >= 20000L)
+                    if (stage.Timer.TimeSince(lastResourceTime) >= GameGlobals.SolarPlantResourceInterval)
                     {
                         lastResourceTime = stage.Timer.TotalTime;
 
-                        availableResources = Math.Min(availableResources + 20, 500);
+                        availableResources = Math.Min(availableResources + GameGlobals.SolarPlantResourceAmount, GameGlobals.SolarPlantMaxResources);
                     }
 
                     break;
@@ -331,7 +331,7 @@ namespace RedInvasionLP.Logic.Stage
                     {
                         if (enemy.IsStealth)
                         {
-                            enemy.Uncover(200);
+                            enemy.Uncover(GameGlobals.RadarUncoverTime);
                         }
                     }
 
@@ -407,7 +407,7 @@ namespace RedInvasionLP.Logic.Stage
 
                                     if (killCount > 0)
                                     {
-                                        IncXp(50 * killCount);
+                                        IncXp(GameGlobals.FreezeEnemyXpAmount * killCount);
                                     }
 
                                     break;
@@ -420,10 +420,10 @@ namespace RedInvasionLP.Logic.Stage
                         }
                     }
 
-                    if (stage.Timer.TimeSince(lastXPGain) >= 10000L)
+                    if (stage.Timer.TimeSince(lastXPGain) >= GameGlobals.TurretXpGainInterval)
                     {
                         lastXPGain = stage.Timer.TotalTime;
-                        IncXp(100);
+                        IncXp(GameGlobals.TurretXpGainAmount);
                     }
 
                     break;
@@ -432,14 +432,14 @@ namespace RedInvasionLP.Logic.Stage
 
         public int ReceiveResources(Enemy enemy, int resources)
         {
-            int resoursesToAdd = System.Math.Min(500 - availableResources, resources);
+            int resourcesToAdd = System.Math.Min(GameGlobals.SolarPlantMaxResources - availableResources, resources);
 
-            availableResources += resoursesToAdd;
-            if (resoursesToAdd > 0)
+            availableResources += resourcesToAdd;
+            if (resourcesToAdd > 0)
             {
                 stage.TurretReceivedResources(this, enemy);
             }
-            return resoursesToAdd;
+            return resourcesToAdd;
         }
 
         public Vector2 LastEnemyShotPos
@@ -502,11 +502,11 @@ namespace RedInvasionLP.Logic.Stage
         {
             this.xp += xp;
             bool newLevel = false;
-            while (level < 6 && this.xp >= XpToNextLevel)
+            while (level < GameGlobals.MaxTurretLevel && this.xp >= XpToNextLevel)
             {
                 LevelUp();
                 newLevel = true;
-                if (level >= 6)
+                if (level >= GameGlobals.MaxTurretLevel)
                 {
                     break;
                 }

@@ -242,7 +242,7 @@ namespace RedInvasionLP.Logic.Stage
                 wd.AddSpawnPoint(tempSpawnPointIndices[i]);
             }
             wd.SetEnemyLevel(waveIndex);
-            wd.SetTime(30000 * waveIndex + 7500);
+            wd.SetTime(GameGlobals.RandomWaveInterval * waveIndex + 7500);
 
             //Determine enemy type
             wd.SetEnemyType(GetRandomEnemyType(waveIndex));
