@@ -72,7 +72,7 @@ namespace RedInvasionLP.Tests
         {
             var game = new StageDriver(0, 2);
             var refusals = 0;
-            game.Player.OnCantPlacePurchaseTurrent += notPlaceable => refusals++;
+            game.Player.OnCantPlacePurchaseTurret += notPlaceable => refusals++;
             Assert.Equal(Turret.TurretTypes.Standard, game.Stage.Map.GetTurret(new Int2(10, 4)).TurretType);
 
             game.Build(new Int2(9, 2), Turret.TurretTypes.Standard);

@@ -163,7 +163,7 @@ namespace RedInvasionLP.Scenes
             this.stage.OnTurretNotUpgraded += stage_OnTurretNotUpgraded;
             this.stage.OnTurretHarvest += stage_OnTurretHarvest;
             this.stage.OnTurretReceiveResources += stage_OnTurretReceiveResources;
-            this.stage.Player.OnCantPlacePurchaseTurrent += stage_OnCantPlacePurchaseTurret;
+            this.stage.Player.OnCantPlacePurchaseTurret += stage_OnCantPlacePurchaseTurret;
             this.stage.OnTurretSpawn += stage_OnTurretSpawn;
             this.stage.OnTurretRemoved += stage_OnTurretRemoved;
             this.stage.OnTurretShot += stage_OnTurretShot;
@@ -610,7 +610,7 @@ namespace RedInvasionLP.Scenes
             stage.OnTurretSpawn -= stage_OnTurretSpawn;
             stage.OnTurretRemoved -= stage_OnTurretRemoved;
             stage.OnTurretShot -= stage_OnTurretShot;
-            stage.Player.OnCantPlacePurchaseTurrent -= stage_OnCantPlacePurchaseTurret;
+            stage.Player.OnCantPlacePurchaseTurret -= stage_OnCantPlacePurchaseTurret;
             stage = null;
 
             if (FreeSound(airstrikeSound))

@@ -56,7 +56,7 @@ namespace RedInvasionLP.Logic.Stage
 
         event Action<bool> cantPlacePurchaseTurret;
 
-        public event Action<bool> OnCantPlacePurchaseTurrent
+        public event Action<bool> OnCantPlacePurchaseTurret
         {
             add { cantPlacePurchaseTurret += value; }
             remove { cantPlacePurchaseTurret -= value; }
@@ -78,7 +78,7 @@ namespace RedInvasionLP.Logic.Stage
         {
             get
             {
-                return new Int2((int)Math.Round((double)(cursorPoint.X / 10f)), (int)Math.Round((double)(cursorPoint.Y / 10f)));
+                return new Int2((int)Math.Round(cursorPoint.X / GameGlobals.CellSize), (int)Math.Round(cursorPoint.Y / GameGlobals.CellSize));
             }
         }               
 
@@ -154,13 +154,13 @@ namespace RedInvasionLP.Logic.Stage
             owner = playerIndex;            
 
             inputGroup = (DefaultXboxGamepadGroup)InputManager.Instance.CreateXboxGamepadGroup(playerIndex);
-            inputGroup.SetDeadZone(new Gamepad.DeadZoneSetting(Gamepad.DeadZoneTypes.RADIAL, (float)0.25, (float)0.20));
+            inputGroup.SetDeadZone(new Gamepad.DeadZoneSetting(Gamepad.DeadZoneTypes.RADIAL, 0.25f, 0.20f));
             InputManager.Instance.AddInputGroup(inputGroup);      
 
             money = stage.LevelDefinition.InitialMoney;
             lives = stage.LevelDefinition.InitialLives;            
             
-            cursorPoint = stage.Map.Size * 10f * (float)0.5;
+            cursorPoint = stage.Map.Size * GameGlobals.CellSize * 0.5f;
         }
 
         public void SetCameraTransform(Transform cameraTransform)
@@ -230,17 +230,17 @@ namespace RedInvasionLP.Logic.Stage
 
                     v = cursorXVector * v.X + cursorYVector * v.Y;
 
-                    cursorPoint = GameMath.Clamp(Vector2.Zero, (stage.Map.Definition.Size - Int2.One) * 10f, 
+                    cursorPoint = GameMath.Clamp(Vector2.Zero, (stage.Map.Definition.Size - Int2.One) * GameGlobals.CellSize, 
                         cursorPoint + v * currentCursorSpeed * 
                         Timer.DefaultTimer.LastIntervalSeconds);
                     
-                    Int2 cell = new Int2((int)Math.Round((double)(cursorPoint.X / 10f)), (int)Math.Round((double)(cursorPoint.Y / 10f)));
+                    Int2 cell = new Int2((int)Math.Round(cursorPoint.X / GameGlobals.CellSize), (int)Math.Round(cursorPoint.Y / GameGlobals.CellSize));
 
                     cell = Int2.Clamp(Int2.Zero, stage.Map.Size - Int2.One, cell);
 
                     if (v == Vector2.Zero)
                     {
-                        cursorPoint = Vector2.Lerp(cursorPoint, CurrentCell * 10f, 0.07f);
+                        cursorPoint = Vector2.Lerp(cursorPoint, CurrentCell * GameGlobals.CellSize, 0.07f);
                     }
 
                     float l2 = inputGroup.GetTriggerValue((int)RedInvasion.RIDaltaza360InputBinding.InputValues.L2);
@@ -263,11 +263,11 @@ namespace RedInvasionLP.Logic.Stage
                                 Turret turret = stage.Map.GetTurret(CurrentCell);
                                 if (turret.IsSolarPlant)
                                 {
-                                    int carePackageChance;
-                                    if (turret.GatherResources(this, out carePackageChance))
+                                    int gatheredResources;
+                                    if (turret.GatherResources(this, out gatheredResources))
                                     {
                                         Gamepad.Instance(owner).vibrateFor(0.5f, 0.5f, 250);
-                                        stage.ActionPerformed(turret.Cell, carePackageChance);
+                                        stage.ActionPerformed(turret.Cell, gatheredResources);
                                     }
                                 }
                                 else if (turret.CanApplyUpgrades)
@@ -421,7 +421,7 @@ namespace RedInvasionLP.Logic.Stage
 
             if (packageType == CarePackages.Random)
             {
-                packageType = (CarePackages)GameMath.Random.Next(6);
+                packageType = (CarePackages)GameMath.Random.Next((int)CarePackages.Random);
 
                 if (packageType == CarePackages.SpyPlane && !stage.LevelDefinition.HasStealthEnemies)
                 {

@@ -52,7 +52,7 @@ namespace RedInvasionLP.Logic.Stage
         LevelDefinition levelDefinition;
         #endregion
 
-        #region Proterties
+        #region Properties
         public const int END_TIME = 5000;
 
         public StageState StageState { get { return state; } }
@@ -71,7 +71,7 @@ namespace RedInvasionLP.Logic.Stage
         public bool WonLevel { get { return wonLevel; } }
         #endregion
 
-        #region Metods
+        #region Methods
         public void TurretShoot(Turret t)
         {
             if (OnTurretShot != null)
@@ -269,7 +269,7 @@ namespace RedInvasionLP.Logic.Stage
 
             if (airStrikeGoingOn)
             {
-                int progress = (int)(stageTimer.TimeSince(airStrikeTime) / 100);
+                int progress = (int)(stageTimer.TimeSince(airStrikeTime) / GameGlobals.CarePackageAirStrikeTileInterval);
                 progress = Math.Min(progress, map.Definition.Size.Int2MaxValue());
                 for (int i = airStrikeProgress; i < progress; i++)
                 {
