@@ -147,18 +147,18 @@ namespace RedInvasionLP.Logic.Stage
 
         private void Hit(bool target)
         {
-            int hitCounter = 0;
+            int totalDamageCaused = 0;
 
             if (target)
             {
-                int hitCount;
-                stage.BulletHit(this, this.target, parent.Damage, out hitCount);
-                hitCounter += hitCount;
+                int damageCaused;
+                stage.BulletHit(this, this.target, parent.Damage, out damageCaused);
+                totalDamageCaused += damageCaused;
             }
 
             if (parent.SplashRange > 0)
             {
-                int hitCount;
+                int damageCaused;
                 
                 List<ReusableEntity> nearEntities = stage.EntityHash.GetNearEntities(targetPosition, parent.SplashRange);
                 foreach (ReusableEntity r in nearEntities)
@@ -168,15 +168,15 @@ namespace RedInvasionLP.Logic.Stage
                     {
                         if (e != null && e.IsAlive)
                         {
-                            stage.BulletHit(this, e, parent.Damage, out hitCount);
-                            hitCounter += hitCount;
+                            stage.BulletHit(this, e, parent.Damage, out damageCaused);
+                            totalDamageCaused += damageCaused;
                         }
                     }
                 }
             }
 
             stage.RemoveBullet(this);
-            parent.IncXp(hitCounter);
+            parent.IncXp(totalDamageCaused);
         }
 
         private void HitSplash()

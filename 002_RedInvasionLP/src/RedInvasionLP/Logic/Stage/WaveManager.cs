@@ -153,7 +153,7 @@ namespace RedInvasionLP.Logic.Stage
                 EnemySpawnInfo esi = pendingSpawns.Dequeue();
                 if (esi.SpawnTime <= stage.Timer.TotalTime)
                 {
-                    Vector2 pos = levelDefinition.Map.SpawnPoints[esi.SpawnPointIndex].Position * 10f;
+                    Vector2 pos = levelDefinition.Map.SpawnPoints[esi.SpawnPointIndex].Position * GameGlobals.CellSize;
                     stage.SpawnEnemy(pos, ref esi.SpawnData);
                 }
                 else
@@ -181,7 +181,7 @@ namespace RedInvasionLP.Logic.Stage
                     index = index % levelDefinition.Map.SpawnPoints.Count;
                     esi.SpawnPointIndex = index;
                     
-                    float spawnDistance = 5 / GameGlobals.EnemySpeed(ref esd);
+                    float spawnDistance = GameGlobals.EnemySpawnDistance / GameGlobals.EnemySpeed(ref esd);
 
                     esi.SpawnTime = stage.Timer.TotalTime + (long)(i * spawnDistance * 1000);
 
@@ -220,16 +220,16 @@ namespace RedInvasionLP.Logic.Stage
 
 
             bool isBossWave = waveIndex % 10 == 9;
-            int waveCount = 1;
+            int enemyCount = 1;
             if (!isBossWave)
             {
-                waveCount = 10 + 5 * GameMath.Random.Next(3);
+                enemyCount = 10 + 5 * GameMath.Random.Next(3);
             }
 
             bool isStealth = waveIndex % 10 == 4;
             wd.SetIsStealth(isStealth);
             wd.SetIsBoss(isBossWave);
-            wd.SetEnemyCount(waveCount);
+            wd.SetEnemyCount(enemyCount);
             tempSpawnPointIndices.Clear();
             for (int i = 0; i < levelDefinition.Map.SpawnPoints.Count; i++)
             {
