@@ -28,8 +28,8 @@ namespace RedInvasionLP.Logic.Mode.Campaign
             public WorldUnlockData(int worldIndex)
             {
                 WorldDefinition world = WorldDefinitionManager.GetWorld(worldIndex);
-                int num = world.Levels.Count;
-                for (int i = 0; i < num; ++i)
+                int levelCount = world.Levels.Count;
+                for (int i = 0; i < levelCount; ++i)
                 {
                     levelUnlocks.Add(new LevelUnlockData(world.Levels[i]));
                 }
@@ -114,20 +114,20 @@ namespace RedInvasionLP.Logic.Mode.Campaign
 
             public bool Check(int lives, int money)
             {
-                int num = 1;
+                int medals = 1;
                 if (levelDefinition.LivesMedalRequirement <= lives)
                 {
-                    ++num;
+                    ++medals;
                 }
 
                 if (levelDefinition.MoneyMedalRequirement <= money)
                 {
-                    ++num;
+                    ++medals;
                 }
 
-                if (num > medalsUnlocked)
+                if (medals > medalsUnlocked)
                 {
-                    medalsUnlocked = num;
+                    medalsUnlocked = medals;
                     return true;
                 }
                 return false;
@@ -210,24 +210,24 @@ namespace RedInvasionLP.Logic.Mode.Campaign
 
         private void CalculateTotalMedals()
         {
-            int tMedals = 0;
+            int medals = 0;
             foreach (WorldUnlockData wuData in worldUnlocks)
             {
                 for (int i = 0; i < wuData.LevelCount; ++i)
                 {
                     LevelUnlockData luData = wuData.GetLevelData(i);
-                    tMedals += luData.MedalsUnlocked;
+                    medals += luData.MedalsUnlocked;
                 }
             }
-            totalMedals = tMedals;
+            totalMedals = medals;
         }
 
         public CampaignUnlockData(PlayerIndex playerIndex)
         {
             this.playerIndex = playerIndex;
 
-            int num = WorldDefinitionManager.Worlds.Count;
-            for (int i = 0; i < num; ++i)
+            int worldCount = WorldDefinitionManager.Worlds.Count;
+            for (int i = 0; i < worldCount; ++i)
             {
                 worldUnlocks.Add(new WorldUnlockData(i));
             }
@@ -294,21 +294,21 @@ namespace RedInvasionLP.Logic.Mode.Campaign
                     {
                         if (container.FileExists(SAVE_FILE))
                         {
-                            using (Stream savef = container.OpenFile(SAVE_FILE, FileMode.Open))
+                            using (Stream saveStream = container.OpenFile(SAVE_FILE, FileMode.Open))
                             {
-                                using (Stream copypastef = container.OpenFile(BACKUP_FILE, FileMode.Create))
+                                using (Stream backupStream = container.OpenFile(BACKUP_FILE, FileMode.Create))
                                 {
                                     Byte[] bytes = new Byte[1024];
                                     int count = 0;
                                     do
                                     {
-                                        count = savef.Read(bytes, 0, 1024);
+                                        count = saveStream.Read(bytes, 0, 1024);
                                         if (count > 0)
-                                            copypastef.Write(bytes, 0, count);
+                                            backupStream.Write(bytes, 0, count);
                                     } while (count > 0);
-                                    copypastef.Close();
+                                    backupStream.Close();
                                 }
-                                savef.Close();
+                                saveStream.Close();
                             }
                         }
                     }
