@@ -24,7 +24,7 @@ namespace RedInvasionLP.Config
         }
 
         /// <summary>
-        /// Creates a new game config insrance and its items
+        /// Creates a new game config instance and its items
         /// </summary>
         public GameConfig()
             : base("config.xml", "Config")
@@ -59,7 +59,7 @@ namespace RedInvasionLP.Config
 #endregion
 
         /// <summary>
-        /// Saves the configuraiton immediately
+        /// Saves the configuration immediately
         /// </summary>
         public static void SaveConfig()
         {

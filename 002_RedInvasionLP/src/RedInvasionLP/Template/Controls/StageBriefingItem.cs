@@ -190,7 +190,7 @@ namespace RedInvasionLP.Template.Controls
             TextBoxMesh infoTextBox = new TextBoxMesh(
                 GameTemplate.StandardFont,
                 new TextBoxDrawProperties(HorizontalAlignment.Right, briefingDataLayout[4], 0.8f, VerticalAlignment.Bottom),
-                (int)32, false);
+                32, false);
             infoTextBox.Text = InputManager.GetInputGlyph(InputManager.MenuInputCodes.Start) + " " + LanguageExtender.Translate("OK");
             addMesh(infoTextBox);
 

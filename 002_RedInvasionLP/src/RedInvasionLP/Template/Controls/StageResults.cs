@@ -84,8 +84,8 @@ namespace RedInvasionLP.Template.Controls
 
             Stage stage = GameManager.CurrentGame.Stage as Stage;
 
-            HUDRectangle bgm = new HUDRectangle(background);
-            this.addMesh(bgm);
+            HUDRectangle backgroundMesh = new HUDRectangle(background);
+            this.addMesh(backgroundMesh);
 
             HUDDetailRectangle outcomeRec = new HUDDetailRectangle(top);
             this.addMesh(outcomeRec);
@@ -143,32 +143,32 @@ namespace RedInvasionLP.Template.Controls
             Layout2D.LayoutData innerBottom;
             Layout2D.InsideBorderLayout(bottom, 20, out innerBottom);
 
-            TextMesh p1 = new TextMesh(small, new TextDrawProperties(HorizontalAlignment.Left), 30);
-            p1.Diffuse = new Vector3(1, 1, 0);
-            p1.Offset = innerBottom.TopLeft;
-            p1.Text = "PRIMARY_OBJECTIVE".Translate();
-            this.addMesh(p1);
+            TextMesh primaryTitle = new TextMesh(small, new TextDrawProperties(HorizontalAlignment.Left), 30);
+            primaryTitle.Diffuse = new Vector3(1, 1, 0);
+            primaryTitle.Offset = innerBottom.TopLeft;
+            primaryTitle.Text = "PRIMARY_OBJECTIVE".Translate();
+            this.addMesh(primaryTitle);
 
-            TextMesh t1 = new TextMesh(small, new TextDrawProperties(HorizontalAlignment.Left), 30);
-            t1.Offset = innerBottom.TopLeft + new Vector2(0, -small.FontInfo.LineHeight * 0.9f);
-            t1.Text = (stage.WonLevel ? '\u03F7' : '\u03F8') + " " + "PRIMARY_OBJECTIVE_DESC".Translate();
-            this.addMesh(t1);
+            TextMesh primaryText = new TextMesh(small, new TextDrawProperties(HorizontalAlignment.Left), 30);
+            primaryText.Offset = innerBottom.TopLeft + new Vector2(0, -small.FontInfo.LineHeight * 0.9f);
+            primaryText.Text = (stage.WonLevel ? '\u03F7' : '\u03F8') + " " + "PRIMARY_OBJECTIVE_DESC".Translate();
+            this.addMesh(primaryText);
 
-            TextMesh s1 = new TextMesh(small, new TextDrawProperties(HorizontalAlignment.Left), 30);
-            s1.Diffuse = new Vector3(1, 1, 0);
-            s1.Offset = innerBottom.TopLeft + new Vector2(0, -small.FontInfo.LineHeight * 0.9f * 2);
-            s1.Text = "SECONDARY_OBJECTIVES".Translate();
-            this.addMesh(s1);
+            TextMesh secondaryTitle = new TextMesh(small, new TextDrawProperties(HorizontalAlignment.Left), 30);
+            secondaryTitle.Diffuse = new Vector3(1, 1, 0);
+            secondaryTitle.Offset = innerBottom.TopLeft + new Vector2(0, -small.FontInfo.LineHeight * 0.9f * 2);
+            secondaryTitle.Text = "SECONDARY_OBJECTIVES".Translate();
+            this.addMesh(secondaryTitle);
 
-            TextMesh s11 = new TextMesh(small, new TextDrawProperties(HorizontalAlignment.Left), 30);
-            s11.Offset = innerBottom.TopLeft + new Vector2(0, -small.FontInfo.LineHeight * 0.9f * 3);
-            s11.Text = (stage.Player.Lives >= persistentData.CurrentLevel.LivesMedalRequirement ? '\u03F7' : '\u03F8') + " " + string.Format("SECONDARY_OBJECTIVE_1_{0}".Translate(), persistentData.CurrentLevel.LivesMedalRequirement);
-            this.addMesh(s11);
+            TextMesh secondaryText1 = new TextMesh(small, new TextDrawProperties(HorizontalAlignment.Left), 30);
+            secondaryText1.Offset = innerBottom.TopLeft + new Vector2(0, -small.FontInfo.LineHeight * 0.9f * 3);
+            secondaryText1.Text = (stage.Player.Lives >= persistentData.CurrentLevel.LivesMedalRequirement ? '\u03F7' : '\u03F8') + " " + string.Format("SECONDARY_OBJECTIVE_1_{0}".Translate(), persistentData.CurrentLevel.LivesMedalRequirement);
+            this.addMesh(secondaryText1);
 
-            TextMesh s12 = new TextMesh(small, new TextDrawProperties(HorizontalAlignment.Left), 50);
-            s12.Offset = innerBottom.TopLeft + new Vector2(0, -small.FontInfo.LineHeight * 0.9f * 4);
-            s12.Text = (stage.Player.Money >= persistentData.CurrentLevel.MoneyMedalRequirement ? '\u03F7' : '\u03F8') + " " + string.Format("SECONDARY_OBJECTIVE_2_{0}".Translate(), persistentData.CurrentLevel.MoneyMedalRequirement);
-            this.addMesh(s12);
+            TextMesh secondaryText2 = new TextMesh(small, new TextDrawProperties(HorizontalAlignment.Left), 50);
+            secondaryText2.Offset = innerBottom.TopLeft + new Vector2(0, -small.FontInfo.LineHeight * 0.9f * 4);
+            secondaryText2.Text = (stage.Player.Money >= persistentData.CurrentLevel.MoneyMedalRequirement ? '\u03F7' : '\u03F8') + " " + string.Format("SECONDARY_OBJECTIVE_2_{0}".Translate(), persistentData.CurrentLevel.MoneyMedalRequirement);
+            this.addMesh(secondaryText2);
 
             this.addMesh(winOrLose);
         }
