@@ -43,10 +43,10 @@ namespace RedInvasionLP.Items.Game
             addChild(baseSmokeParticles);
             
             //Getting the next tileSet
-            CampaignPersistentGameData cam = (GameManager.PersistentData as CampaignPersistentGameData);
+            CampaignPersistentGameData persistentData = (GameManager.PersistentData as CampaignPersistentGameData);
             int worldIndex = 0;
-            if (cam != null && cam.CurrentWorld.Index < 4)
-                worldIndex = cam.CurrentWorld.Index;
+            if (persistentData != null && persistentData.CurrentWorld.Index < 4)
+                worldIndex = persistentData.CurrentWorld.Index;
             
             string tileSetName = "TileSet" + (worldIndex + 1);
 
