@@ -248,9 +248,9 @@ namespace RedInvasionLP.Scenes
             }
         }
 
-        private void stage_OnTurretReceiveResources(Turret arg1, Enemy arg2)
+        private void stage_OnTurretReceiveResources(Turret turret, Enemy enemy)
         {
-            if (arg1.IsFilled && !stage.WaveManager.Finished)
+            if (turret.IsFilled && !stage.WaveManager.Finished)
                 PlayVoice(energyFullVoice);
         }
 
@@ -269,8 +269,8 @@ namespace RedInvasionLP.Scenes
             {
                 if(audio is PooledAudio)
                 {
-                    PooledAudio aa = (audio as PooledAudio);
-                    audio.Volume *= (1 - aa.Usage);
+                    PooledAudio pooledAudio = (audio as PooledAudio);
+                    audio.Volume *= (1 - pooledAudio.Usage);
                 }
                 audio.Speed = getSoundSpeed();
                 audio.Pan = getSoundPan(pos);
@@ -293,15 +293,15 @@ namespace RedInvasionLP.Scenes
             cantPlacePurchaseTurretSound.Start();
         }
 
-        private void stage_OnCarePackagePick(Int2 arg1, CarePackages arg2)
+        private void stage_OnCarePackagePick(Int2 cell, CarePackages packageType)
         {
             if (carePackages.Count > 0)
             {
                 for(int i = 0; i < carePackages.Count;i++)
                 {
-                    if(carePackages[i].Position == arg1)
+                    if(carePackages[i].Position == cell)
                     {
-                        switch(arg2)
+                        switch(packageType)
                         {
                             case CarePackages.AirStrike:
                                 PlayVoice(packageAirstrikeVoice);
@@ -323,25 +323,25 @@ namespace RedInvasionLP.Scenes
                                 break;
                         }
 
-                        CarePackageItem tmp = carePackages[i];
+                        CarePackageItem carePackage = carePackages[i];
                         carePackages.RemoveAt(i);
-                        Remove(tmp);
+                        Remove(carePackage);
                         carePackagePickSound.Start();
                     }
                 }
             }
         }
 
-        private void stage_OnDropCarePackage(Int2 arg1, CarePackages arg2)
+        private void stage_OnDropCarePackage(Int2 cell, CarePackages packageType)
         {
-            Vector2 vec = new Vector2(arg1.X * 10, arg1.Y * 10);
-            carePackageDropSound.Pan = getSoundPan(vec);
+            Vector2 position = new Vector2(cell.X * 10, cell.Y * 10);
+            carePackageDropSound.Pan = getSoundPan(position);
             carePackageDropSound.Speed = getSoundSpeed();
             carePackageDropSound.Volume = 1;
             carePackageDropSound.Start();
 
             PlayVoice(carePackageVoice);
-            CarePackageItem item = new CarePackageItem(arg1, stage);
+            CarePackageItem item = new CarePackageItem(cell, stage);
             Add(item);
             carePackages.Add(item);
         }
@@ -405,9 +405,9 @@ namespace RedInvasionLP.Scenes
             }
         }
 
-        private void stage_OnCantPlacePurchaseTurret(bool canPurchase)
+        private void stage_OnCantPlacePurchaseTurret(bool cantPlace)
         {
-            if (!canPurchase)
+            if (!cantPlace)
                 PlayVoice(notEnoughMoneyVoice);
             else
                 PlayVoice(cantBuildVoice);
@@ -487,8 +487,8 @@ namespace RedInvasionLP.Scenes
             {
                 for (int y = -2; y < 2; y++)
                 {
-                    Int2 tmp = cell + new Int2(x, y);
-                    freezeTurretParticles.Burst(new Vector3(tmp.X * 10, 0, tmp.Y * 10));
+                    Int2 target = cell + new Int2(x, y);
+                    freezeTurretParticles.Burst(new Vector3(target.X * 10, 0, target.Y * 10));
                 }
             }
         }

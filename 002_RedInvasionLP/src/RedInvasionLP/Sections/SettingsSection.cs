@@ -47,7 +47,7 @@ namespace RedInvasionLP.Sections
 
 
 
-        private void OnGraphicsClick(Button arg1, Microsoft.Xna.Framework.PlayerIndex arg2)
+        private void OnGraphicsClick(Button button, Microsoft.Xna.Framework.PlayerIndex whoPressed)
         {
             Apply();
             BaseGame.Instance.NextGameSectionId = ExtendedGameState.Graphics;
