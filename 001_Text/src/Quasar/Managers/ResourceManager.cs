@@ -29,6 +29,6 @@ namespace Quasar.Managers
         /// <summary>
         /// The name of the item that stands for a missing one, or null.
         /// </summary>
-        protected abstract string createDefaultItem(string m, string n);
+        protected abstract string createDefaultItem(string directory, string name);
     }
 }

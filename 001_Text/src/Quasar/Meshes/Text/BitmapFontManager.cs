@@ -30,7 +30,7 @@ namespace Quasar.Meshes.Text
 
         #region Protected
 
-        protected override string createDefaultItem(string m, string n)
+        protected override string createDefaultItem(string directory, string name)
         {
             return null;
         }
