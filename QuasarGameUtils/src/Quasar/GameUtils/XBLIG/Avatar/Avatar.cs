@@ -482,7 +482,7 @@ namespace Quasar.GameUtils.XBLIG.Avatar
 
         public static AvatarAnimationPreset GetBuiltInPresetFromGenderNeutralPreset(AvatarGenderNeutralAnimationPreset avatarAnimationPreset, AvatarBodyType bodyType)
         {
-            AvatarAnimationPreset pr = AvatarAnimationPreset.Celebrate;
+            AvatarAnimationPreset preset = AvatarAnimationPreset.Celebrate;
 
             bool isMale = true;
             if (bodyType == AvatarBodyType.Female)
@@ -492,113 +492,113 @@ namespace Quasar.GameUtils.XBLIG.Avatar
             {
                 case AvatarGenderNeutralAnimationPreset.Angry:
                     if (isMale)
-                        pr = AvatarAnimationPreset.MaleAngry;
+                        preset = AvatarAnimationPreset.MaleAngry;
                     else
-                        pr = AvatarAnimationPreset.FemaleAngry;
+                        preset = AvatarAnimationPreset.FemaleAngry;
                     break;
 
                 case AvatarGenderNeutralAnimationPreset.Celebrate:
-                    pr = AvatarAnimationPreset.Celebrate;
+                    preset = AvatarAnimationPreset.Celebrate;
                     break;
 
                 case AvatarGenderNeutralAnimationPreset.CheckHand:
                     if (isMale)
-                        pr = AvatarAnimationPreset.MaleIdleCheckHand;
+                        preset = AvatarAnimationPreset.MaleIdleCheckHand;
                     else
-                        pr = AvatarAnimationPreset.FemaleIdleCheckNails;
+                        preset = AvatarAnimationPreset.FemaleIdleCheckNails;
                     break;
 
                 case AvatarGenderNeutralAnimationPreset.Clap:
-                    pr = AvatarAnimationPreset.Clap;
+                    preset = AvatarAnimationPreset.Clap;
                     break;
 
                 case AvatarGenderNeutralAnimationPreset.Confused:
                     if (isMale)
-                        pr = AvatarAnimationPreset.MaleConfused;
+                        preset = AvatarAnimationPreset.MaleConfused;
                     else
-                        pr = AvatarAnimationPreset.FemaleConfused;
+                        preset = AvatarAnimationPreset.FemaleConfused;
                     break;
 
                 case AvatarGenderNeutralAnimationPreset.Cry:
                     if (isMale)
-                        pr = AvatarAnimationPreset.MaleCry;
+                        preset = AvatarAnimationPreset.MaleCry;
                     else
-                        pr = AvatarAnimationPreset.FemaleCry;
+                        preset = AvatarAnimationPreset.FemaleCry;
                     break;
 
                 case AvatarGenderNeutralAnimationPreset.Laugh:
                     if (isMale)
-                        pr = AvatarAnimationPreset.MaleLaugh;
+                        preset = AvatarAnimationPreset.MaleLaugh;
                     else
-                        pr = AvatarAnimationPreset.FemaleLaugh;
+                        preset = AvatarAnimationPreset.FemaleLaugh;
                     break;
 
                 case AvatarGenderNeutralAnimationPreset.LookAround:
                     if (isMale)
-                        pr = AvatarAnimationPreset.MaleIdleLookAround;
+                        preset = AvatarAnimationPreset.MaleIdleLookAround;
                     else
-                        pr = AvatarAnimationPreset.FemaleIdleLookAround;
+                        preset = AvatarAnimationPreset.FemaleIdleLookAround;
                     break;
 
                 case AvatarGenderNeutralAnimationPreset.ShiftWeight:
                     if (isMale)
-                        pr = AvatarAnimationPreset.MaleIdleShiftWeight;
+                        preset = AvatarAnimationPreset.MaleIdleShiftWeight;
                     else
-                        pr = AvatarAnimationPreset.FemaleIdleShiftWeight;
+                        preset = AvatarAnimationPreset.FemaleIdleShiftWeight;
                     break;
 
                 case AvatarGenderNeutralAnimationPreset.Stand0:
-                    pr = AvatarAnimationPreset.Stand0;
+                    preset = AvatarAnimationPreset.Stand0;
                     break;
 
                 case AvatarGenderNeutralAnimationPreset.Stand1:
-                    pr = AvatarAnimationPreset.Stand1;
+                    preset = AvatarAnimationPreset.Stand1;
                     break;
 
                 case AvatarGenderNeutralAnimationPreset.Stand2:
-                    pr = AvatarAnimationPreset.Stand2;
+                    preset = AvatarAnimationPreset.Stand2;
                     break;
 
                 case AvatarGenderNeutralAnimationPreset.Stand3:
-                    pr = AvatarAnimationPreset.Stand3;
+                    preset = AvatarAnimationPreset.Stand3;
                     break;
 
                 case AvatarGenderNeutralAnimationPreset.Stand4:
-                    pr = AvatarAnimationPreset.Stand4;
+                    preset = AvatarAnimationPreset.Stand4;
                     break;
 
                 case AvatarGenderNeutralAnimationPreset.Stand5:
-                    pr = AvatarAnimationPreset.Stand5;
+                    preset = AvatarAnimationPreset.Stand5;
                     break;
 
                 case AvatarGenderNeutralAnimationPreset.Stand6:
-                    pr = AvatarAnimationPreset.Stand6;
+                    preset = AvatarAnimationPreset.Stand6;
                     break;
 
                 case AvatarGenderNeutralAnimationPreset.Stand7:
-                    pr = AvatarAnimationPreset.Stand7;
+                    preset = AvatarAnimationPreset.Stand7;
                     break;
 
                 case AvatarGenderNeutralAnimationPreset.Surpise:
                     if (isMale)
-                        pr = AvatarAnimationPreset.MaleSurprised;
+                        preset = AvatarAnimationPreset.MaleSurprised;
                     else
-                        pr = AvatarAnimationPreset.FemaleShocked;
+                        preset = AvatarAnimationPreset.FemaleShocked;
                     break;
 
                 case AvatarGenderNeutralAnimationPreset.Wave:
-                    pr = AvatarAnimationPreset.Wave;
+                    preset = AvatarAnimationPreset.Wave;
                     break;
 
                 case AvatarGenderNeutralAnimationPreset.Yawn:
                     if (isMale)
-                        pr = AvatarAnimationPreset.MaleYawn;
+                        preset = AvatarAnimationPreset.MaleYawn;
                     else
-                        pr = AvatarAnimationPreset.FemaleYawn;
+                        preset = AvatarAnimationPreset.FemaleYawn;
                     break;
             }
 
-            return pr;
+            return preset;
         }
 
         public void StartAnimation(AvatarAnimationPreset avatarAnimationPreset, bool LoopAnimation)
@@ -666,8 +666,8 @@ namespace Quasar.GameUtils.XBLIG.Avatar
 
         public void StartAnimation(AvatarGenderNeutralAnimationPreset avatarAnimationPreset, bool LoopAnimation, float timeOffset, bool blend)
         {
-            AvatarAnimationPreset pr = GetBuiltInPresetFromGenderNeutralPreset(avatarAnimationPreset, description.BodyType);
-            StartAnimation(pr, LoopAnimation, timeOffset, blend);
+            AvatarAnimationPreset preset = GetBuiltInPresetFromGenderNeutralPreset(avatarAnimationPreset, description.BodyType);
+            StartAnimation(preset, LoopAnimation, timeOffset, blend);
         }
 
         public void StartAnimation(Model skinnedModel, string animationKey, bool LoopAnimation)
