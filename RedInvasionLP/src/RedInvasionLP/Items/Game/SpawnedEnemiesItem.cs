@@ -26,7 +26,7 @@ namespace RedInvasionLP.Items.Game
         private RectangleListMesh targetIcons;
         private RectangleListMesh bgIcons;
 
-        RectangleListMesh[] carePackageIcons = new RectangleListMesh[7];
+        RectangleListMesh[] carePackageIcons = new RectangleListMesh[(int)CarePackages.Count];
 
         List<int> usedSpawnpoints = new List<int>();
 
@@ -50,7 +50,7 @@ namespace RedInvasionLP.Items.Game
                 this.addMesh(icons[i]);
             }
             
-            for (int i = 0; i < 7; ++i)
+            for (int i = 0; i < (int)CarePackages.Count; ++i)
             {
                 carePackageIcons[i] = new RectangleListMesh(2 * 4 * 4, 
                     TextureManager.Textures["HUD/Icons/" +
@@ -67,27 +67,26 @@ namespace RedInvasionLP.Items.Game
             for (int i = 0; i < 8; ++i)
                 icons[i].ClearRectangles();
 
-            for (int i = 0; i < 7; ++i)
+            for (int i = 0; i < (int)CarePackages.Count; ++i)
                 carePackageIcons[i].ClearRectangles();
             
             usedSpawnpoints.Clear();
 
-            foreach (WaveManager.EnemySpawnInfo si in Stage.WaveManager.PendingSpawns)
+            foreach (WaveManager.EnemySpawnInfo info in Stage.WaveManager.PendingSpawns)
             {
-                WaveManager.EnemySpawnInfo info = si;
                 if (info.SpawnTime - Stage.Timer.TotalTime <= 5000)
                 {
                     AddItem(info.SpawnPointIndex, info.SpawnData.Behavior);
                 }
             }
             
-            foreach(WaveDefinition sd in stage.WaveManager.Waves)
+            foreach(WaveDefinition wave in stage.WaveManager.Waves)
             {
-                if (sd.Time - stage.Timer.TotalTime <= 15000)
+                if (wave.Time - stage.Timer.TotalTime <= 15000)
                 {
-                    foreach (int index in sd.SpawnPoints)
+                    foreach (int index in wave.SpawnPoints)
                     {
-                        AddItem(index, sd.EnemyType);
+                        AddItem(index, wave.EnemyType);
                     }
                 }
             }
@@ -103,7 +102,7 @@ namespace RedInvasionLP.Items.Game
             for (int i = 0; i < 8; ++i)
                 icons[i].UpdateData();
 
-            for (int i = 0; i < 7; ++i)
+            for (int i = 0; i < (int)CarePackages.Count; ++i)
                 carePackageIcons[i].UpdateData();
             base.DoUpdate();
         }
@@ -150,7 +149,7 @@ namespace RedInvasionLP.Items.Game
             data.Diffuse = new Vector4(1, 1, 1, 1);
             
             data.Position =  new Vector3(targetBack.ToVector2(), 0);
-            float dist = (float)Math.Max(
+            float dist = Math.Max(
                 Math.Abs(data.Position.X) / (Engine.GUIWidth * 3f/8),
                 Math.Abs(data.Position.Y) / (Engine.GUIHeight * 3f/8));
             
@@ -159,9 +158,9 @@ namespace RedInvasionLP.Items.Game
             else
                 data.Position += new Vector3(0, 128 * GameMath.Clamp(0, 1, (1 - dist) * 5), 0);
 
-            Vector2 Orthogonal = Vector2.Normalize(data.Position.ToVector2());
+            Vector2 orthogonal = Vector2.Normalize(data.Position.ToVector2());
 
-            data.Rotation = GameMath.AngleInterpolate(-GameMath.PiOver2, GameMath.VectorAngle(Orthogonal), 
+            data.Rotation = GameMath.AngleInterpolate(-GameMath.PiOver2, GameMath.VectorAngle(orthogonal), 
                 GameMath.Clamp(0, 1, (dist - 1) * 10));
 
             targetIcons.AddRectangle(ref data);
