@@ -125,12 +125,12 @@ namespace RedInvasionLP.Template.Controls
 
                 if (menuMovement.Length() >= 0.25f)
                 {
-                    float mAngle = GameMath.WrapAngle(GameMath.VectorAngle(ref menuMovement));
-                    float perItemAngle = MathHelper.TwoPi / (float)ITEM_COUNT;
+                    float menuAngle = GameMath.WrapAngle(GameMath.VectorAngle(ref menuMovement));
+                    float perItemAngle = MathHelper.TwoPi / ITEM_COUNT;
 
-                    currentAngle = mAngle;
+                    currentAngle = menuAngle;
 
-                    hoverIndex = ((int)Math.Round(-((mAngle - MathHelper.PiOver2) / perItemAngle)) + 16) % ITEM_COUNT;
+                    hoverIndex = ((int)Math.Round(-((menuAngle - MathHelper.PiOver2) / perItemAngle)) + 16) % ITEM_COUNT;
 
                     if (hoverIndex < options.Count)
                     {

@@ -26,21 +26,21 @@ namespace RedInvasionLP.Template.Controls
 	{
 		SimpleAudio wrongAudio;
 
-		WorldSelectBar wsb;
+		WorldSelectBar worldSelectBar;
 
 		/// <summary>
 		/// Creates a new instance of WorldSelectItem and adds needed RenderItems, meshes and texts.
 		/// </summary>
-		/// <param name="eventSelect">The selectable object.</param>
-		public WorldSelectItem(WorldSelect eventSelect)
+		/// <param name="worldSelect">The selectable object.</param>
+		public WorldSelectItem(WorldSelect worldSelect)
 		{
-			wsb = new WorldSelectBar(eventSelect);
-			addChild(wsb);
+			worldSelectBar = new WorldSelectBar(worldSelect);
+			addChild(worldSelectBar);
 			wrongAudio = new SimpleAudio(SoundEffectManager.SoundEffects["Locked"]);
-			eventSelect.OnWrongSelection += new System.Action<Logic.Mode.Campaign.WorldDefinition>(levelSelect_OnWrongSelection);
+			worldSelect.OnWrongSelection += new System.Action<Logic.Mode.Campaign.WorldDefinition>(worldSelect_OnWrongSelection);
 		}
 
-		void levelSelect_OnWrongSelection(Logic.Mode.Campaign.WorldDefinition worldDefinition)
+		void worldSelect_OnWrongSelection(Logic.Mode.Campaign.WorldDefinition worldDefinition)
 		{
 			if (wrongAudio != null)
 			{
@@ -92,16 +92,16 @@ namespace RedInvasionLP.Template.Controls
 				}
 				Transform.Translation = new Vector3(0f, 0f, 0f);
 
-				worldSelect.OnSelect += new System.Action<Logic.Mode.Campaign.WorldDefinition>(eventSelect_OnSelect);
-				worldSelect.OnCancel += new System.Action(eventSelect_OnCancel);
+				worldSelect.OnSelect += new System.Action<Logic.Mode.Campaign.WorldDefinition>(worldSelect_OnSelect);
+				worldSelect.OnCancel += new System.Action(worldSelect_OnCancel);
 			}
 
-			void eventSelect_OnCancel()
+			void worldSelect_OnCancel()
 			{
 				GameTemplate.LayoutCancelAudio.Start();
 			}
 
-			void eventSelect_OnSelect(Logic.Mode.Campaign.WorldDefinition obj)
+			void worldSelect_OnSelect(Logic.Mode.Campaign.WorldDefinition obj)
 			{
 				GameTemplate.InteractionAudio.Start();
 			}
@@ -117,7 +117,7 @@ namespace RedInvasionLP.Template.Controls
 					GameTemplate.MoveAudio.Start();
 				}
 
-				currentIndex = GameMath.Approximate(currentIndex, (float)worldSelect.CurrentIndex, 
+				currentIndex = GameMath.Approximate(currentIndex, worldSelect.CurrentIndex, 
 					2f * Timer.DefaultTimer.LastIntervalSeconds);
 
 				base.DoUpdate();
@@ -167,7 +167,7 @@ namespace RedInvasionLP.Template.Controls
 
 				protected override void DoUpdate()
 				{
-					int mid = (int)Math.Floor((double)ITEMS / 2d);
+					int mid = ITEMS / 2;
 					int idx = (int)Math.Round(worldSelectBar.CurrentIndex) + index - mid;
 
 					if (GameMath.Between(0, worldSelectBar.WorldSelect.WorldCount - 1, idx))
