@@ -23,12 +23,12 @@ namespace RedInvasionLP.Template.Controls
     /// </summary>
     class LevelSelectItem : RenderItem
     {
-        LevelSelectGrid levelSelectBar;
+        LevelSelectGrid levelSelectGrid;
         SimpleAudio wrongAudio;
         public LevelSelectItem(LevelSelect levelSelect)
         {
-            levelSelectBar = new LevelSelectGrid(levelSelect);
-            addChild(levelSelectBar);
+            levelSelectGrid = new LevelSelectGrid(levelSelect);
+            addChild(levelSelectGrid);
             wrongAudio = new SimpleAudio(SoundEffectManager.SoundEffects["Locked"]);
             levelSelect.OnWrongSelection += levelSelect_OnWrongSelection;
         }
@@ -98,16 +98,16 @@ namespace RedInvasionLP.Template.Controls
 
                 Transform.Translation = new Vector3(0, 0, 0);
 
-                levelSelect.OnSelect += eventSelect_OnSelect;
-                levelSelect.OnCancel += eventSelect_OnCancel;
+                levelSelect.OnSelect += levelSelect_OnSelect;
+                levelSelect.OnCancel += levelSelect_OnCancel;
             }
 
-            void eventSelect_OnCancel()
+            void levelSelect_OnCancel()
             {
                 GameTemplate.LayoutCancelAudio.Start();
             }
 
-            void eventSelect_OnSelect(LevelDefinition obj)
+            void levelSelect_OnSelect(LevelDefinition obj)
             {
                 GameTemplate.InteractionAudio.Start();
             }
@@ -121,7 +121,7 @@ namespace RedInvasionLP.Template.Controls
                     GameTemplate.MoveAudio.Start();
                 }
 
-                currentIndex = GameMath.Approximate(currentIndex, (float)levelSelect.CurrentIndex, 2 * Timer.DefaultTimer.LastIntervalSeconds);
+                currentIndex = GameMath.Approximate(currentIndex, levelSelect.CurrentIndex, 2 * Timer.DefaultTimer.LastIntervalSeconds);
 
                 base.DoUpdate();
             }
@@ -139,12 +139,12 @@ namespace RedInvasionLP.Template.Controls
                 Sized2DRectangleMesh bgSelected;
 
 
-                public LevelGridItem(LevelSelectGrid worldSelectBar, int index, Layout2D.LayoutData gridLayout)
+                public LevelGridItem(LevelSelectGrid levelSelectGrid, int index, Layout2D.LayoutData gridLayout)
                 {
                     Layout2D.KeepAspectRatio(gridLayout, 1, out gridLayout);
 
                     this.index = index;
-                    this.levelSelectBar = worldSelectBar;
+                    this.levelSelectBar = levelSelectGrid;
 
                     int currentIndex = levelSelectBar.LevelSelect.BaseIndex + index;
                     bool isAvailable = levelSelectBar.LevelSelect.IsLevelAvailable(currentIndex);
@@ -202,7 +202,7 @@ namespace RedInvasionLP.Template.Controls
                             }
                         }
                         unlockText.StringBuilder.Length = 0;
-                        bgSelected.Texture = TextureManager.Textures[isAvailable ? "GUI/WorldIconBG" : "GUI/WorldIconBGLocked"]; ;
+                        bgSelected.Texture = TextureManager.Textures[isAvailable ? "GUI/WorldIconBG" : "GUI/WorldIconBGLocked"];
 
                         if (!isAvailable)
                         {
