@@ -12,7 +12,6 @@ using Quasar.GameUtils.Meshes;
 using Quasar.Shaders;
 using Quasar.Textures;
 using RedInvasionLP.Logic.Stage;
-using System.Text;
 
 
 namespace RedInvasionLP.Items.Game.HUD {
@@ -87,8 +86,8 @@ namespace RedInvasionLP.Items.Game.HUD {
       if (stage.Player.State == Player.PlayerStates.Playing) {
         Turret turret = stage.Map.GetTurret(stage.Player.CurrentCell);
         CarePackages package;
-        int level;
-        bool carepackageAvailable = stage.Map.IsCarePackageAvailable(stage.Player.CurrentCell, out package, out level);
+        int packageIndex;
+        bool carepackageAvailable = stage.Map.IsCarePackageAvailable(stage.Player.CurrentCell, out package, out packageIndex);
 
         if (stage.Player.HasCarePackage) {
           usePackageTooltip.Visible = true;
@@ -251,8 +250,8 @@ namespace RedInvasionLP.Items.Game.HUD {
     HUDRectangle bgMesh;
     HUDDetailRectangle innerBGMesh;
     TextMesh title;
-    Sized2DRectangleMesh turretIconMesh;
-    TextMesh turretName;
+    Sized2DRectangleMesh packageIconMesh;
+    TextMesh packageNameText;
     TextBoxMesh buttonsText;
     CarePackages package;
     Stage stage;
@@ -267,8 +266,8 @@ namespace RedInvasionLP.Items.Game.HUD {
       if (this.package != package) {
         string packageName = Logic.CarePackageDefinition.GetCarePackageText(package);
 
-        turretName.Text = packageName;
-        turretIconMesh.Texture = TextureManager.Textures["HUD/Icons/" + packageName];
+        packageNameText.Text = packageName;
+        packageIconMesh.Texture = TextureManager.Textures["HUD/Icons/" + packageName];
       }
       this.package = package;
     }
@@ -302,13 +301,13 @@ namespace RedInvasionLP.Items.Game.HUD {
       innerBGMesh.Offset = new Vector2(0, -bgMesh.Size.Y * 0.5f + 10 + innerBGMesh.Size.Y * 0.5f);
       addMesh(innerBGMesh);
 
-      turretIconMesh = new Sized2DRectangleMesh(new Vector2(64, 64), TextureManager.Textures["HUD/Icons/Standard"]);
-      turretIconMesh.Offset = innerBGMesh.Offset + new Vector2(-innerBGMesh.Size.X * 0.5f + turretIconMesh.Size.X * 0.5f + 5, innerBGMesh.Size.Y * 0.5f - turretIconMesh.Size.Y * 0.5f - 5);
-      addMesh(turretIconMesh);
+      packageIconMesh = new Sized2DRectangleMesh(new Vector2(64, 64), TextureManager.Textures["HUD/Icons/Standard"]);
+      packageIconMesh.Offset = innerBGMesh.Offset + new Vector2(-innerBGMesh.Size.X * 0.5f + packageIconMesh.Size.X * 0.5f + 5, innerBGMesh.Size.Y * 0.5f - packageIconMesh.Size.Y * 0.5f - 5);
+      addMesh(packageIconMesh);
 
-      turretName = new TextMesh(font, new TextDrawProperties(Quasar.Meshes.Text.HorizontalAlignment.Left), 15, false);
-      turretName.Offset = turretIconMesh.Offset + new Vector2(turretIconMesh.Size.X * 0.5f + 5, 20);
-      addMesh(turretName);
+      packageNameText = new TextMesh(font, new TextDrawProperties(Quasar.Meshes.Text.HorizontalAlignment.Left), 15, false);
+      packageNameText.Offset = packageIconMesh.Offset + new Vector2(packageIconMesh.Size.X * 0.5f + 5, 20);
+      addMesh(packageNameText);
 
       buttonsText =
         new TextBoxMesh(font, new TextBoxDrawProperties(Quasar.Meshes.Text.HorizontalAlignment.Right, 
