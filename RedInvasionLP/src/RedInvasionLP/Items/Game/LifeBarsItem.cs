@@ -34,7 +34,7 @@ namespace RedInvasionLP.Items.Game
 
             foreach (Enemy e in stage.Enemies)
             {
-                float lifePercent = (float)e.Health / (float)e.MaxHealth;
+                float lifePercent = (float)e.Health / e.MaxHealth;
                 if (lifePercent >= 1 || lifePercent <= 0)
                     continue;
 

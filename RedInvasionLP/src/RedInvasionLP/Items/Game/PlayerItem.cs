@@ -123,13 +123,13 @@ namespace RedInvasionLP.Items.Game
                     switch (stage.Player.CarePackageType)
                     {
                         case CarePackages.Bombardment:
-                            turretRange.Size = new Vector2(50);
+                            turretRange.Size = new Vector2(2 * GameGlobals.CarePackageBombardmentRadius);
                             break;
                         case CarePackages.EMP:
-                            this.turretRange.Size = new Vector2(40);
+                            this.turretRange.Size = new Vector2(2 * GameGlobals.CarePackageEMPRadius);
                             break;
                         case CarePackages.Experience:
-                            turretRange.Size = new Vector2(27.5f);
+                            turretRange.Size = new Vector2(2 * GameGlobals.CarePackageExperienceRadius);
                             break;
                         case CarePackages.AirStrike:
                             turretRange.Size = Vector2.Zero;

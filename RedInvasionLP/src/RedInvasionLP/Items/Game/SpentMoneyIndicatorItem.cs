@@ -86,7 +86,7 @@ namespace RedInvasionLP.Items.Game
 
                     Vector3 projected;
                     if (Camera.TransformProjections(stageCamera, hudCamera, td.startPoint, out projected))
-                        td.item.Transform.Translation = projected + new Vector3(0, (float)moveTime * 0.001f * 70, 0);
+                        td.item.Transform.Translation = projected + new Vector3(0, moveTime * 0.001f * 70, 0);
                 }
             }
 

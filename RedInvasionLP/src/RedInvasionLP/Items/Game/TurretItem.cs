@@ -175,7 +175,7 @@ namespace RedInvasionLP.Items.Game
         {
             if (turret.IsSolarPlant)
             {
-                weapon.Mesh.FirstMaterial.SetFloatParameter(0, turret.GatherableResources / 500f);
+                weapon.Mesh.FirstMaterial.SetFloatParameter(0, turret.GatherableResources / (float)Logic.GameGlobals.SolarPlantMaxResources);
             }
 
             if (weapon.Transform.Translation.Y < 0)

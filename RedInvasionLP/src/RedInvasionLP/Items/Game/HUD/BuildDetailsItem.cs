@@ -35,11 +35,11 @@ namespace RedInvasionLP.Items.Game.HUD
             get { return bgMesh.Size; }
         }
 
-        Turret.TurretTypes turret = Turret.TurretTypes.Count;
+        Turret.TurretTypes turretType = Turret.TurretTypes.Count;
         public void SetTurretType(Turret.TurretTypes type)
         {
 
-            if (turret != type)
+            if (turretType != type)
             {
                 string turretTitle = Turret.TurretTypeText(type);
                 turretName.Text = turretTitle;
@@ -50,7 +50,7 @@ namespace RedInvasionLP.Items.Game.HUD
                 turretCost.StringBuilder.Append('$');
                 
             }
-            turret = type;
+            turretType = type;
             
         }
 
