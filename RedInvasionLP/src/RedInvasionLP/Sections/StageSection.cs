@@ -232,7 +232,7 @@ namespace RedInvasionLP.Sections
             {
                 case HUDScene.EFinishAction.Exit:
                     {
-                        if (GameManager.GameMode == 0)
+                        if (GameManager.GameMode == (int)Logic.Mode.GameMode.Campaign)
                         {
                             BaseGame.Instance.NextGameSection = new LevelSelectSection();
                         }

@@ -49,7 +49,7 @@ namespace RedInvasionLP.Items.Game
             if (cameraMode == CameraModes.Perspective)
                 projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.Pi / 4, Engine.AspectRatio, 0.1f, 10000);
             else
-                projection = Matrix.CreateOrthographic(1280 * orthoZoom, 720 * orthoZoom, 0.1f, 1000);
+                projection = Matrix.CreateOrthographic(Engine.GUIWidth * orthoZoom, Engine.GUIHeight * orthoZoom, 0.1f, 1000);
 
             stage.Player.SetCameraTransform(transform);
         }
@@ -100,7 +100,7 @@ namespace RedInvasionLP.Items.Game
 
         protected override void DoUpdate()
         {
-            //Get cursor point and move it condsiering both projections :)
+            //Get cursor point and move it considering both projections :)
             Vector2 cursorPoint = stage.Player.CursorPoint;
 
             Vector2 boundaries = stage.Map.Definition.Size * 10;
@@ -130,7 +130,7 @@ namespace RedInvasionLP.Items.Game
                 else
                     cameraPosition = Vector3.Lerp(cameraPosition, finalPosition, 0.05f);
 
-                projection = Matrix.CreateOrthographic(1280 * orthoZoom * stage.Player.CursorSpeed, 720 * orthoZoom * stage.Player.CursorSpeed, 0.1f, 1000);
+                projection = Matrix.CreateOrthographic(Engine.GUIWidth * orthoZoom * stage.Player.CursorSpeed, Engine.GUIHeight * orthoZoom * stage.Player.CursorSpeed, 0.1f, 1000);
 
                 if (GameMath.ZeroLength(targetPosition))
                     targetPosition = new Vector3(cursorPoint.X, 0, cursorPoint.Y);
