@@ -134,15 +134,15 @@ namespace RedInvasionLP.Template
         {
             switch (control.ControlType)
             {
-                case "StageBriefing":
+                case StageBriefing.Type:
                     return new StageBriefingItem((StageBriefing)control);
-                case "UpgradeWheel":
+                case UpgradeWheel.Type:
                     return new UpgradeWheelItem((UpgradeWheel)control);
-                case "StageResults":
+                case StageResults.Type:
                     return new StageResultsItem((StageResults)control);
-                case "WorldSelect":
+                case WorldSelect.Type:
                     return new WorldSelectItem((WorldSelect)control);
-                case "LevelSelect":
+                case LevelSelect.Type:
                     return new LevelSelectItem((LevelSelect)control);
             }
 
