@@ -35,7 +35,6 @@ namespace RedInvasionLP.Sections
             Layout.AddControl(results);
 
             ButtonInstructions buttonsInstructions = new ButtonInstructions(Layout);
-            var persistentData = GameManager.PersistentData;
             var stage = (GameManager.CurrentGame.Stage as Stage);
             if (stage.WonLevel)
             {
@@ -54,7 +53,6 @@ namespace RedInvasionLP.Sections
             switch ((GameMode)GameManager.GameMode)
             {
                 case GameMode.Campaign:
-                    var persistentData = GameManager.PersistentData;
                     BaseGame.Instance.NextGameSection = new LevelSelectSection();
                     break;
             }
