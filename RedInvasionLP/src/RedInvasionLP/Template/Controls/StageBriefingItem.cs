@@ -27,7 +27,7 @@ namespace RedInvasionLP.Template.Controls
     class StageBriefingItem : RenderItem
     {
         #region Fields
-        private StageBriefing results;
+        private StageBriefing briefing;
         private string briefingString;
         private TextBoxMesh briefingText;
         private long startTime;
@@ -66,9 +66,9 @@ namespace RedInvasionLP.Template.Controls
         #endregion
 
         #region Constructor
-        public StageBriefingItem(StageBriefing results)
+        public StageBriefingItem(StageBriefing briefing)
         {
-            this.results = results;
+            this.briefing = briefing;
             this.startTime = -1;
 
             this.typingSound = new SimpleAudio(Quasar.Audios.SoundEffectManager.SoundEffects["Typing"]);
@@ -88,7 +88,6 @@ namespace RedInvasionLP.Template.Controls
             LayoutData righttopBoxes;
             Layout2D.VerticalRelativeSizeLayout(topBoxes, 0.5f, 10, out lefttopBoxes, out righttopBoxes);
 
-            var stage = GameManager.CurrentGame.Stage;
             CampaignPersistentGameData data = GameManager.PersistentData as CampaignPersistentGameData;
 
             HUDRectangle lefttopRect = new HUDRectangle(lefttopBoxes);
@@ -149,17 +148,17 @@ namespace RedInvasionLP.Template.Controls
 
             Layout2D.InsideBorderLayout(briefingBox, 20f, out briefingBox);
 
-            LayoutData briefingDataLayout_1;
-            LayoutData briefingDataLayout_2;
+            LayoutData briefingTextBox;
+            LayoutData objectivesBox;
             LayoutData[] briefingDataLayout = new LayoutData[5];
 
-            Layout2D.VerticalFixedFloatLayout(briefingBox, 300, 15, out briefingDataLayout_1, out briefingDataLayout_2);
-            Layout2D.VerticalFloatFixedLayout(briefingDataLayout_2, 45, 0, out briefingDataLayout[4], out briefingDataLayout_2);
-            AddDetailRectangle(ref briefingDataLayout_1);
-            AddDetailRectangle(ref briefingDataLayout_2);
+            Layout2D.VerticalFixedFloatLayout(briefingBox, 300, 15, out briefingTextBox, out objectivesBox);
+            Layout2D.VerticalFloatFixedLayout(objectivesBox, 45, 0, out briefingDataLayout[4], out objectivesBox);
+            AddDetailRectangle(ref briefingTextBox);
+            AddDetailRectangle(ref objectivesBox);
 
             LayoutData briefingDataText, briefingDataTitle;
-            Layout2D.VerticalFixedFloatLayout(briefingDataLayout_1, 32, 0f, out briefingDataTitle, out briefingDataText);
+            Layout2D.VerticalFixedFloatLayout(briefingTextBox, 32, 0f, out briefingDataTitle, out briefingDataText);
 
             addMesh(CreateTitle(briefingDataTitle, LanguageExtender.Translate("BRIEFING")));
 
@@ -173,17 +172,17 @@ namespace RedInvasionLP.Template.Controls
             addMesh(briefingText);
 
             LayoutData objectiveLayout;
-            Layout2D.GridLayout(briefingDataLayout_2, 1, 5, 0f, 0, out objectiveLayout);
+            Layout2D.GridLayout(objectivesBox, 1, 5, 0f, 0, out objectiveLayout);
             addMesh(CreateTitle(objectiveLayout, LanguageExtender.Translate("PRIMARY_OBJECTIVE")));
-            Layout2D.GridLayout(briefingDataLayout_2, 1, 5, 0f, 1, out objectiveLayout);
+            Layout2D.GridLayout(objectivesBox, 1, 5, 0f, 1, out objectiveLayout);
             addMesh(CreateValue(objectiveLayout, HorizontalAlignment.Left, (char)1014 + " " +
                 LanguageExtender.Translate("PRIMARY_OBJECTIVE_DESC")));
-            Layout2D.GridLayout(briefingDataLayout_2, 1, 5, 0f, 2, out objectiveLayout);
+            Layout2D.GridLayout(objectivesBox, 1, 5, 0f, 2, out objectiveLayout);
             addMesh(CreateTitle(objectiveLayout, LanguageExtender.Translate("SECONDARY_OBJECTIVES")));
-            Layout2D.GridLayout(briefingDataLayout_2, 1, 5, 0f, 3, out objectiveLayout);
+            Layout2D.GridLayout(objectivesBox, 1, 5, 0f, 3, out objectiveLayout);
             addMesh(CreateValue(objectiveLayout, HorizontalAlignment.Left, (char)1014 + " " +
                 string.Format(LanguageExtender.Translate("SECONDARY_OBJECTIVE_1_{0}"), data.CurrentLevel.LivesMedalRequirement)));
-            Layout2D.GridLayout(briefingDataLayout_2, 1, 5, 0f, 4, out objectiveLayout);
+            Layout2D.GridLayout(objectivesBox, 1, 5, 0f, 4, out objectiveLayout);
             addMesh(CreateValue(objectiveLayout, HorizontalAlignment.Left, (char)1014 + " " +
                 string.Format(LanguageExtender.Translate("SECONDARY_OBJECTIVE_2_{0}"), data.CurrentLevel.MoneyMedalRequirement)));
 
@@ -256,7 +255,7 @@ namespace RedInvasionLP.Template.Controls
         #region DoUpdate
         protected override void DoUpdate()
         {
-            sphereProcess.Enabled = Visible = results.Visible;
+            sphereProcess.Enabled = Visible = briefing.Visible;
             if (Visible)
             {
                 sphereItem.Transform.Rotation = Quaternion.CreateFromAxisAngle(Vector3.Up, Timer.DefaultTimer.TotalTimeSeconds * 0.25f);
