@@ -224,24 +224,24 @@ namespace RedInvasionLP.Template.Controls
 
         private TextBoxMesh CreateTitle(LayoutData layout, string text)
         {
-            TextBoxMesh textb = new TextBoxMesh(
+            TextBoxMesh textBox = new TextBoxMesh(
                 BitmapFontManager.Fonts["HUD_Small"],
                 new TextBoxDrawProperties(HorizontalAlignment.Left, layout, 0.9f, VerticalAlignment.Top),
                 42, false);
-            textb.Text = text;
-            textb.Diffuse = GameMath.RGBToVector(255, 186, 1);
-            return textb;
+            textBox.Text = text;
+            textBox.Diffuse = GameMath.RGBToVector(255, 186, 1);
+            return textBox;
         }
 
-        private TextBoxMesh CreateValue(LayoutData layout, HorizontalAlignment aligment, string text)
+        private TextBoxMesh CreateValue(LayoutData layout, HorizontalAlignment alignment, string text)
         {
-            TextBoxMesh textb = new TextBoxMesh(
+            TextBoxMesh textBox = new TextBoxMesh(
                 BitmapFontManager.Fonts["HUD_Small"],
-                new TextBoxDrawProperties(aligment, layout, 0.9f, VerticalAlignment.Top),
+                new TextBoxDrawProperties(alignment, layout, 0.9f, VerticalAlignment.Top),
                 256, false);
-            textb.Text = text;
-            textb.LineSpacing = 1.2f;
-            return textb;
+            textBox.Text = text;
+            textBox.LineSpacing = 1.2f;
+            return textBox;
         }
 
         private void AddDetailRectangle(ref LayoutData layout)
